@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ButtonHitParticleConfig : ScriptableObject
+{
+    public GameObject prefab;
+}
