@@ -234,6 +234,7 @@ public static partial class Scenes
             doubleCoins = Kit.Btn(go, "DoubleCoinsButton", "DOUBLE COINS", payout.OnDoubleCoinClick),
         };
         var leaderboard = Kit.Btn(go, "LeaderboardButton", "LEADERBOARD", payout.GoToTournamentScene);
+        var tournamentMain = Kit.Btn(go, "TournamentMainButton", "HOME", payout.OnMainMenuClick);
         var earned = Kit.Obj("CoinsEarned", go);
         var total = Kit.Obj("TotalCoins", go);
         var counters = Kit.Obj("ScoreCounters", go);
@@ -246,8 +247,8 @@ public static partial class Scenes
             .Set("coinText", Kit.Label(earned, "PayoutCoins")).Set("doubleCoinButton", buttons.doubleCoins.gameObject)
             .Set("earnedCoinIcon", Kit.Img(earned, "EarnedCoinIcon")).Set("totalCoinIcon", Kit.Img(total, "TotalCoinIcon"))
             .Set("totalCoinText", Kit.Label(total, "PayoutTotalCoins"))
-            .Set("tournamentMainButton", Kit.Btn(go, "TournamentMainButton", "HOME", payout.OnMainMenuClick))
-            .Set("normalUI", new GameObject[0]).Set("tournamentUI", new[] { leaderboard.gameObject })
+            .Set("tournamentMainButton", tournamentMain).Set("tournamentUI", new[] { leaderboard.gameObject, tournamentMain.gameObject })
+            .Set("normalUI", new GameObject[0])
             .Set("tournamentButtonsToDisable", new[] { buttons.shopButton, buttons.mainMenuButton, buttons.competeButton })
             .Set("arrowForLeaderboard", Kit.Obj("LeaderboardArrow", go, false)).Set("scoreCounterContainer", counters)
             .Set("scoreCounter", counter).Set("bheemAnimator", Kit.Anim(Kit.Obj("PayoutHero", go))).Set("payoutButtons", buttons)

@@ -16,6 +16,33 @@ sealed class Play
         return play;
     }
 
+    /// <summary>A save that has been through the tutorial, with the given coins.</summary>
+    public static Play Returning(int coins = 0, string scene = Scenes.Main)
+    {
+        TutorialManager.IsTutorialDone = TutorialManager.IsTutorialPayoutDone = true;
+        SaveCore.SaveCoins(coins);
+        return Start(scene);
+    }
+
+    /// <summary>Plays on until the condition holds; fails after the given game seconds.</summary>
+    public Play Until(System.Func<bool> condition, float seconds = 30)
+    {
+        for (int frame = 0; !condition(); frame++)
+        {
+            Assert.True(frame < seconds / HostGame.FrameTime, "still waiting after " + seconds + " s\n" + Screen);
+            Game.Frames(1);
+        }
+        return this;
+    }
+
+    /// <summary>From the main screen into a run, with no boosters.</summary>
+    public Play IntoRun()
+    {
+        return Do("tap PlayButton", "wait 1", "tap PlayButton", "wait 1").Until(() => Hero.IsIntroDone);
+    }
+
+    public PlayerBehaviour Hero { get { return GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerBehaviour>(); } }
+
     /// <summary>Runs the commands; a command that answers (a missing button) fails the test.</summary>
     public Play Do(params string[] commands)
     {
