@@ -51,4 +51,139 @@ public class JobTests
         play.Do("wait 7.5");
         Assert.Contains("scene: MainScene", play.Screen);
     });
+
+    [Fact]
+    public void Friend_boosters_are_bought_sold_refunded_and_work_in_the_run() => Fresh.Run(() =>
+    {
+        var boosters = new[] { "MoreCoinsBooster", "MorePowerBooster", "ShieldBooster", "FullPowerBooster", "MoreHealthBooster" };
+        var play = Play.Returning(400).Do("tap PlayButton", "wait 1");
+        Assert.Equal(600, play.Coins);
+        play.Do("tap MoreCoinsBooster");
+        Assert.Equal(550, play.Coins);
+        play.Do("tap MoreCoinsBooster");
+        Assert.Equal(600, play.Coins);
+        foreach (var booster in boosters) play.Do("tap " + booster);
+        Assert.Equal(290, play.Coins);
+        play.Do("tap BackButton", "wait 1");
+        Assert.Equal(600, play.Coins);
+        Assert.Contains("scene: MainScene", play.Screen);
+
+        play.Do("tap PlayButton", "wait 1");
+        Assert.Equal(290, play.Coins);
+        play.Do("tap PlayButton", "wait 1").Until(() => play.Hero.IsIntroDone);
+        var game = GameManager.Instance;
+        Assert.Equal(2f, game.CoinChanceMultiplier);
+        Assert.Equal(2, game.SkyDragonPowerGainPerHit);
+        Assert.True(game.HasShield);
+        Assert.Equal(SkyDragonPowerManager.Instance.SkyDragonPowerMaxAmount, SkyDragonPowerManager.Instance.SkyDragonPowerAmount);
+        Assert.Equal(5, game.PlayerMaxHealth);
+        play.Until(() => play.CanTap("SkyDragonButton"), 1);
+        play.NoErrors();
+    });
+
+    [Fact]
+    public void A_run_brings_enemies_from_both_sides_to_punch_and_be_hit_by() => Fresh.Run(() =>
+    {
+        var play = Play.Returning().IntoRun();
+        play.Until(() => play.Enemies.Any(e => e.transform.position.x < 0) && play.Enemies.Any(e => e.transform.position.x > 0), 15);
+        var control = play.Hero.PlayerControl;
+        play.Until(() => control.RightRangeProperties.EnemyTargetTransform != null, 15).Do("tap RightPunchButton");
+        play.Until(() => play.Text("ScoreText") == "10", 2);
+        Assert.Equal(1, GameManager.Instance.ComboCounter);
+        play.Until(() => play.Hero.PlayerHealth < 3, 20);
+        Assert.Equal(0, GameManager.Instance.ComboCounter);
+        play.NoErrors();
+    });
+
+    [Fact]
+    public void Kills_fill_the_sky_dragon_gauge_and_the_dragon_clears_the_enemies_near_the_hero() => Fresh.Run(() =>
+    {
+        var play = Play.Returning().IntoRun();
+        for (int kill = 0; kill < 4; kill++) play.Kill();
+        Assert.False(play.CanTap("SkyDragonButton"));
+        play.Kill();
+        Assert.True(play.CanTap("SkyDragonButton"));
+
+        play.Until(() => play.Enemies.Any(e => Mathf.Abs(e.transform.position.x - play.Hero.transform.position.x) < 5), 20);
+        var near = play.Enemies.Where(e => Mathf.Abs(e.transform.position.x - play.Hero.transform.position.x) < 5).ToList();
+        play.Do("tap SkyDragonButton");
+        Assert.True(play.Hero.IsJumpedOut);
+        play.Until(() => near.All(e => e.IsDead), 1);
+        play.Until(() => play.Hero.PlayerControl.HasLanded, 4).Until(() => !play.Hero.PlayerControl.HasLanded, 2);
+        Assert.True(play.Hero.CharacterAnimator.GetCurrentAnimatorStateInfo(0).IsName("idle"));
+        Assert.False(play.CanTap("SkyDragonButton"));
+        play.NoErrors();
+    });
+
+    [Fact]
+    public void Death_offers_one_revive_through_an_ad_then_ends_the_run() => Fresh.Run(() =>
+    {
+        var play = Play.Returning().IntoRun();
+        play.Until(() => play.Hero.PlayerHealth == 0, 60);
+        Assert.True(Time.timeScale < 1);
+        play.Until(() => play.CanTap("ReviveButton"), 5);
+        play.Do("wait 1.5");
+        Assert.Equal("Revive ( 4 secs)", play.Text("ReviveButtonLabel"));
+        play.Do("tap ReviveButton");
+        Assert.True(play.Logged("IronSource: rewarded video shown"));
+        Assert.Equal(1, play.Hero.PlayerHealth);
+        Assert.False(play.Hero.CharacterAnimator.GetBool("Death"));
+        play.Until(() => Time.timeScale == 1, 2);
+
+        play.Until(() => play.Hero.PlayerHealth == 0, 60).Until(() => play.Text("PayoutScore") != null, 10);
+        Assert.False(play.CanTap("ReviveButton"));
+        play.NoErrors();
+    });
+
+    [Fact]
+    public void Going_to_the_background_pauses_the_run_and_options_retry_or_exit_it() => Fresh.Run(() =>
+    {
+        var play = Play.Returning().IntoRun();
+        play.Until(() => play.Enemies.Any(), 10).Do("pause");
+        var enemy = play.Enemies.First();
+        float x = enemy.transform.position.x;
+        play.Do("wait 1");
+        Assert.Equal(x, enemy.transform.position.x);
+        play.Do("resume", "wait 0.5");
+        Assert.Equal("3", play.Text("CountdownText"));
+        play.Do("wait 1");
+        Assert.Equal("2", play.Text("CountdownText"));
+        Assert.Equal(x, enemy.transform.position.x);
+        play.Do("wait 2");
+        Assert.Null(play.Text("CountdownText"));
+        Assert.NotEqual(x, enemy.transform.position.x);
+
+        play.Do("tap OptionsButton", "tap RetryButton", "wait 1");
+        Assert.Contains("scene: GameplayScene", play.Screen);
+        Assert.Empty(play.Enemies);
+        play.Do("tap OptionsButton", "tap ExitButton", "wait 1");
+        Assert.Contains("scene: MainScene", play.Screen);
+        play.NoErrors();
+    });
+
+    [Fact]
+    public void The_payout_shows_the_run_credits_its_coins_and_doubles_them_through_an_ad() => Fresh.Run(() =>
+    {
+        var play = Play.Returning(100).IntoRun();
+        var result = UserDataManager.Instance.gameResult;
+        while (result.coin.amount == 0) play.Kill();
+        int score = result.score.amount, coins = result.coin.amount, balance = play.Coins;
+        play.Until(() => play.CanTap("NoThanksButton"), 60).Do("tap NoThanksButton").Until(() => play.Text("PayoutScore") != null, 2).Do("wait 0.1");
+        Assert.Equal(score.ToString(), play.Text("PayoutScore"));
+        Assert.Equal(score.ToString(), play.Text("PayoutBest"));
+        Assert.Equal(score, PlayerPrefs.GetInt("BestScore"));
+        Assert.Equal(result.maxCombo.ToString(), play.Text("PayoutMaxCombo"));
+        Assert.Equal(coins.ToString(), play.Text("PayoutCoins"));
+        Assert.Equal(balance + coins, play.Coins);
+        Assert.Equal(score, Social.Scores.Values.Single());
+        Assert.NotEmpty(Social.Progress);
+
+        play.Do("tap DoubleCoinsButton", "tap PopupOkButton", "wait 0.5");
+        Assert.Equal(balance + 2 * coins, play.Coins);
+        Assert.False(play.CanTap("DoubleCoinsButton"));
+        foreach (var button in new[] { "PayoutShopButton", "PayoutMainMenuButton" }) Assert.True(play.CanTap(button), button);
+        play.Do("tap PayoutPlayButton", "wait 1");
+        Assert.Contains("scene: BoosterScene", play.Screen);
+        play.NoErrors();
+    });
 }

@@ -12,6 +12,7 @@ sealed class Play
     public static Play Start(string scene = Scenes.Main)
     {
         var play = new Play();
+        Random.InitState(7);
         play.Game.Start(scene);
         return play;
     }
@@ -40,6 +41,21 @@ sealed class Play
     {
         return Do("tap PlayButton", "wait 1", "tap PlayButton", "wait 1").Until(() => Hero.IsIntroDone);
     }
+
+    /// <summary>Waits for an enemy in reach and punches it until the run's kills go up.</summary>
+    public Play Kill()
+    {
+        var control = Hero.PlayerControl;
+        int kills = UserDataManager.Instance.gameResult.kills;
+        while (UserDataManager.Instance.gameResult.kills == kills)
+        {
+            Until(() => control.LeftRangeProperties.EnemyTargetTransform || control.RightRangeProperties.EnemyTargetTransform, 20);
+            Do(control.RightRangeProperties.EnemyTargetTransform ? "tap RightPunchButton" : "tap LeftPunchButton", "wait 0.5");
+        }
+        return this;
+    }
+
+    public System.Collections.Generic.IEnumerable<EnemyBehaviour> Enemies { get { return EnemyManager.Instance.Enemies; } }
 
     public PlayerBehaviour Hero { get { return GameObject.FindGameObjectWithTag("Player").GetComponent<PlayerBehaviour>(); } }
 
