@@ -186,4 +186,90 @@ public class JobTests
         Assert.Contains("scene: BoosterScene", play.Screen);
         play.NoErrors();
     });
+
+    [Fact]
+    public void The_shop_sells_for_coins_and_sends_cash_items_to_the_store() => Fresh.Run(() =>
+    {
+        var play = Play.Returning(520).Do("tap ShopButton", "wait 1", "tap Upgrades");
+        Assert.False(play.CanTap("Health Recovery 2"));
+        play.Do("tap Health Recovery 1", "tap PopupOkButton", "tap PopupOkButton", "wait 0.5");
+        Assert.Equal(420, play.Coins);
+        Assert.True(play.CanTap("Health Recovery 2"));
+        Assert.Contains("\"Health Recovery 1 | UNLOCKED\"", play.Screen);
+
+        play.Do("tap BackButton", "tap Costumes", "tap Dark Costume", "tap PopupOkButton", "tap PopupOkButton", "wait 0.5");
+        play.Do("tap Honey Costume", "tap PopupOkButton", "tap PopupOkButton", "wait 0.5");
+        Assert.Equal(120, play.Coins);
+        Assert.Contains("\"Dark Costume | EQUIP\"", play.Screen);
+        Assert.Contains("\"Honey Costume | EQUIPPED\"", play.Screen);
+        Assert.Equal("Honey", UserDataManager.Instance.costumeEquip.equippedItemCode);
+
+        play.Do("tap BackButton", "tap Coins", "tap Coin Chest", "tap PopupOkButton", "tap PopupOkButton", "wait 0.5");
+        Assert.Equal(150, play.Coins);
+        play.Do("tap BackButton", "tap Upgrades", "tap Health Recovery 2", "tap PopupOkButton");
+        Assert.Equal("NOT ENOUGH COINS", play.Text("PopupTitle"));
+        play.Do("tap PopupOkButton", "wait 0.5");
+        Assert.Equal("COINS", play.Text("ShopTitle"));
+        play.Do("tap Bag of Coins", "tap PopupOkButton");
+        Assert.Equal("FAILED TO BUY: ", play.Text("PopupTitle"));
+        Assert.Equal(150, play.Coins);
+        play.Do("tap PopupOkButton", "wait 0.5", "tap BackButton", "tap BackButton", "wait 1");
+        Assert.Contains("scene: MainScene", play.Screen);
+        play.NoErrors();
+    });
+
+    [Fact]
+    public void Worlds_are_unlocked_for_coins_selected_and_played() => Fresh.Run(() =>
+    {
+        var play = Play.Returning(400).Do("tap WorldsButton", "wait 0.5");
+        Assert.Contains("button World_skyislands \"SKY ISLANDS | ACTIVE\"", play.Screen);
+        Assert.Contains("button World_frozenpeaks \"FROZEN PEAKS | 300\"", play.Screen);
+        Assert.Contains("button World_lavacaves \"FIND THE LAVA KEY\"", play.Screen);
+        Assert.Contains("button World_cloudcastle \"\"", play.Screen);
+
+        play.Do("tap World_frozenpeaks", "tap PopupOkButton", "wait 0.5");
+        Assert.Equal(100, play.Coins);
+        Assert.Contains("button World_cloudcastle \"CLOUD CASTLE | 600\"", play.Screen);
+        play.Do("tap World_cloudcastle", "tap PopupOkButton");
+        Assert.Equal("NOT ENOUGH COINS", play.Text("PopupTitle"));
+        play.Do("tap PopupCloseButton", "wait 0.5", "tap World_frozenpeaks");
+        Assert.Contains("button World_frozenpeaks \"FROZEN PEAKS | ACTIVE\"", play.Screen);
+        Assert.Equal("Icy peaks with faster enemies.", play.Text("WorldDescription"));
+
+        play.Do("tap CloseWorldsButton").IntoRun();
+        Assert.Equal("Frozen Peaks 1", LevelManager.Instance.CurrentLevelName);
+        play.NoErrors();
+    });
+
+    [Fact]
+    public void Options_keep_the_volumes_across_starts_show_credits_and_close_on_escape()
+    {
+        var data = System.IO.Directory.CreateTempSubdirectory("game-test-").FullName;
+        Fresh.Run(() =>
+        {
+            var play = Play.Start().Do("tap OptionsButton", "wait 0.5");
+            Assert.Contains("slider MusicSlider: 1", play.Screen);
+            play.Do("slide MusicSlider 0.3", "slide SoundSlider 0.6", "key escape", "wait 0.5");
+            Assert.False(play.CanTap("CloseOptionsButton"));
+            play.Do("tap OptionsButton", "tap CreditsButton", "wait 0.5");
+            Assert.NotNull(play.Text("CreditsText"));
+        }, data);
+        Fresh.Run(() =>
+        {
+            var play = Play.Start().Do("tap OptionsButton");
+            Assert.Contains("slider MusicSlider: 0.3", play.Screen);
+            Assert.Contains("slider SoundSlider: 0.6", play.Screen);
+        }, data);
+    }
+
+    [Fact]
+    public void The_free_coin_button_grants_coins_through_a_rewarded_ad() => Fresh.Run(() =>
+    {
+        var play = Play.Start().Do("tap FreeCoinButton");
+        Assert.True(play.Logged("IronSource: rewarded video shown"));
+        Assert.Equal(50, play.Coins);
+        Assert.Equal("You received 50 coins!", play.Text("PopupMessage"));
+        Assert.Contains("button CoinContainer \"50\"", play.Screen);
+        play.NoErrors();
+    });
 }
