@@ -238,7 +238,7 @@ public static partial class Scenes
             .Set("prizesPanelDetailsPrefab", PrizeRow(prizesContent)).Set("prizesMiniPanelDetailsPrefab", PrizeRow(miniContent))
             .Set("additionalInfoScrollContent", prizesContent.transform).Set("additionalMiniInfoScrollContent", miniContent.transform)
             .Set("additionalInfoTournamentTitle", Kit.Label(prizes, "PrizesTitle")).Set("titleText", Kit.Label(mini, "MiniPrizesTitle"));
-        Kit.Btn(go, "PrizesButton", "PRIZES", info.ShowAdditionalInfoPanel);
+        Kit.Btn(details, "PrizesButton", "PRIZES", info.ShowAdditionalInfoPanel);
     }
 
     static GameObject PrizeRow(GameObject content)

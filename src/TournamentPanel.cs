@@ -79,8 +79,8 @@ public class TournamentPanel : Screen<TournamentPanel>
                 // Rows rely on the prefab child order: 0 holds the rank text, 1 the prize icon and
                 // amount, 2 the name, 3 the score.
                 Text rank = tournPlayerDetailPanelInstance.transform.GetChild(0).GetChild(0).GetComponent<Text>();
-                Text playerName = tournPlayerDetailPanelInstance.transform.GetChild(2).GetComponentInChildren<Text>();
-                Text score = tournPlayerDetailPanelInstance.transform.GetChild(3).GetComponentInChildren<Text>();
+                Text playerName = tournPlayerDetailPanelInstance.transform.GetChild(2).GetComponentInChildren<Text>(true);
+                Text score = tournPlayerDetailPanelInstance.transform.GetChild(3).GetComponentInChildren<Text>(true);
 
                 // A rank of zero or below shows "-".
                 rank.text = leaderboards [i].rank > 0 ? leaderboards [i].rank.ToString () : "-";

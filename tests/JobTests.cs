@@ -272,4 +272,49 @@ public class JobTests
         Assert.Contains("button CoinContainer \"50\"", play.Screen);
         play.NoErrors();
     });
+
+    [Fact]
+    public void The_ads_test_screen_inits_validates_and_shows_ads_then_exits_to_the_main_scene() => Fresh.Run(() =>
+    {
+        var play = Play.Start(Scenes.AdsTest);
+        play.Do("gui INIT IRONSOURCE", "gui VALIDATE IRONSOURCE", "gui SHOW IRONSOURCE REWARDED", "gui SHOW IRONSOURCE INTERSTITIAL", "gui LOAD APPNEXT", "wait 0.2");
+        Assert.True(play.Logged("IronSource: integration valid"));
+        Assert.True(play.Logged("IronSource: rewarded video shown"));
+        Assert.True(play.Logged("IronSource: interstitial shown"));
+        Assert.Contains("gui rewardedVideoAvailability True", play.Screen);
+        Assert.Contains("APPNEXT SHOW / APPNEXT ADLOADED / APPNEXT LOAD REQUEST", play.Screen);
+        Assert.DoesNotContain("[INIT IRONSOURCE]", play.Screen);
+        play.Do("gui EXIT", "wait 0.5");
+        Assert.Contains("scene: MainScene", play.Screen);
+        play.NoErrors();
+    });
+
+    [Fact]
+    public void A_live_tournament_is_entered_played_scored_and_ranked() => Fresh.Run(() =>
+    {
+        Backend.Tournament(-1, 2);
+        var play = Play.Returning().Do("wait 0.5");
+        Assert.Equal("WELCOME!", play.Text("PopupTitle"));
+        play.Do("tap PopupOkButton", "wait 0.5");
+        Assert.Contains("text PrizeRank: 2nd - 5th", play.Screen);
+        Assert.Contains("text PrizeText: 500", play.Screen);
+        play.Do("tap TournamentPlayButton", "type NameInput Ace", "tap SubmitNameButton", "wait 0.1", "tap PopupOkButton", "wait 1");
+        Assert.False(play.CanTap("PlayButton"));
+        play.Do("tap CompeteButton", "wait 1").Until(() => play.Hero.IsIntroDone);
+        Assert.Equal("Tournament Arena 1", LevelManager.Instance.CurrentLevelName);
+
+        play.Kill().Until(() => play.CanTap("NoThanksButton"), 60).Do("tap NoThanksButton").Until(() => play.CanTap("LeaderboardButton"), 2);
+        Assert.False(play.CanTap("PayoutMainMenuButton"));
+        play.Do("tap LeaderboardButton", "wait 1");
+        Assert.Contains("scene: TournamentScene", play.Screen);
+        Assert.Equal("WEEKLY CUP", play.Text("TournamentTitle"));
+        var rows = Object.FindObjectsOfType<UnityEngine.UI.Image>().Where(i => i.name.StartsWith("LeaderboardRow(")).ToList();
+        Assert.Equal(new[] { "1 Asha 120", "2 Ace 10", "3 Ravi 5" }, rows.Select(r => string.Join(" ", r.GetComponentsInChildren<UnityEngine.UI.Text>().Where(t => !t.name.StartsWith("Prize")).Select(t => t.text))));
+        Assert.Equal(new[] { false, true, false }, rows.Select(r => r.enabled));
+
+        play.Do("tap TournamentHomeButton", "wait 1");
+        Assert.Contains("text PlayerName: Ace", play.Screen);
+        Assert.Contains("Tournament has ended!", NotificationTest.Instance.Scheduled[2]);
+        play.NoErrors();
+    });
 }

@@ -1,6 +1,7 @@
 // Stand-in for the tournament SDK's client types and calls (the AT* types). It answers from the
 // in-process backend in ATBackend.cs instead of a server. See README.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
@@ -91,17 +92,26 @@ public class ATCredential
     public string sessionId;
 }
 
-/// <summary>The SDK's connection: it signs in when it starts.</summary>
+/// <summary>The SDK's connection: it signs in when it starts, and the server's answers arrive a frame
+/// after each call, as over a network.</summary>
 public class ATNetwork : Singleton<ATNetwork>
 {
     public ATCredential credential = new ATCredential();
     public bool IsAuthenticated { get; private set; }
     public bool IsRegistered { get { return !string.IsNullOrEmpty(ATBackend.State.playerName); } }
+    readonly Queue<Action> answers = new Queue<Action>();
+
+    internal static void Answer(Action answer) { Instance.answers.Enqueue(answer); }
 
     private void Start()
     {
         credential.sessionId = ATBackend.SignIn();
         IsAuthenticated = true;
+    }
+
+    private void Update()
+    {
+        for (int i = answers.Count; i > 0; i--) answers.Dequeue()();
     }
 }
 
@@ -112,7 +122,7 @@ public class ATPrizeDepot
     public GetPrizeDetailsResponse GetPrizeDetails(string prizeId) { return ATBackend.Prize(prizeId); }
 }
 
-/// <summary>The SDK's calls; each answers through its callback.</summary>
+/// <summary>The SDK's calls; each answers through its callback, a frame later.</summary>
 public static class ATSampleFlowHelper
 {
     public static GetMatchDetailsResponse currentMatch;
@@ -120,61 +130,73 @@ public static class ATSampleFlowHelper
 
     public static void FindUnclaimedPrize(Action<GetMatchDetailsResponse_AwardedPrize> onComplete)
     {
-        onComplete(ATBackend.UnclaimedPrize());
+        ATNetwork.Answer(() => onComplete(ATBackend.UnclaimedPrize()));
     }
 
     public static void ClaimPrize(string awardedPrizeId, Action<bool> onComplete)
     {
-        onComplete(ATBackend.Claim(awardedPrizeId));
+        ATNetwork.Answer(() => onComplete(ATBackend.Claim(awardedPrizeId)));
     }
 
     /// <summary>The match the player has entered in a live tournament, if any.</summary>
     public static void FindLiveMatch(Action<GetMatchDetailsResponse, bool> onComplete)
     {
-        var match = ATBackend.EnteredLiveMatch();
-        if (match != null) currentMatch = match;
-        onComplete(match, match != null);
+        ATNetwork.Answer(() =>
+        {
+            var match = ATBackend.EnteredLiveMatch();
+            if (match != null) currentMatch = match;
+            onComplete(match, match != null);
+        });
     }
 
     public static void FindLiveTournament(Action<GetTournamentListResponse_Tournament> onComplete)
     {
-        onComplete(ATBackend.LiveTournament());
+        ATNetwork.Answer(() => onComplete(ATBackend.LiveTournament()));
     }
 
     public static void FindUpcomingTournament(Action<GetTournamentListResponse_Tournament> onComplete)
     {
-        onComplete(ATBackend.UpcomingTournament());
+        ATNetwork.Answer(() => onComplete(ATBackend.UpcomingTournament()));
     }
 
     public static void RequestLeaderboardWithPrize(GetMatchDetailsResponse match, int count, Action<LeaderboardItemWithPrize[]> onComplete)
     {
-        onComplete(ATBackend.Leaderboard(match.tournamentDetails.id, count));
+        ATNetwork.Answer(() => onComplete(ATBackend.Leaderboard(match.tournamentDetails.id, count)));
     }
 
     /// <summary>Answers the name kept, or null when the server refuses it.</summary>
     public static void AssignPlayerName(string name, Action<string> onComplete)
     {
-        onComplete(ATBackend.AssignName(name));
+        ATNetwork.Answer(() => onComplete(ATBackend.AssignName(name)));
     }
 
     /// <summary>Enters the live tournament and makes its match the current one; null when none is live.</summary>
     public static void JoinLiveTournament(Action<GetMatchDetailsResponse> onComplete)
     {
-        var match = ATBackend.Enter();
-        if (match != null) currentMatch = match;
-        onComplete(match);
+        ATNetwork.Answer(() =>
+        {
+            var match = ATBackend.Enter();
+            if (match != null) currentMatch = match;
+            onComplete(match);
+        });
     }
 
     public static void SubmitScore(long score, Action onSuccess, Action onFailure)
     {
-        if (currentMatch != null && ATBackend.Submit(currentMatch.tournamentDetails.id, score)) onSuccess();
-        else onFailure();
+        ATNetwork.Answer(() =>
+        {
+            if (currentMatch != null && ATBackend.Submit(currentMatch.tournamentDetails.id, score)) onSuccess();
+            else onFailure();
+        });
     }
 
     /// <summary>The server's definition of T, or null when it has none.</summary>
     public static void RequestDefinition<T>(Action<T> onComplete) where T : ATDefinition<T>
     {
-        var json = ATBackend.Definition(typeof(T).Name);
-        onComplete(json == null ? null : ATDefinition<T>.FromJson(json));
+        ATNetwork.Answer(() =>
+        {
+            var json = ATBackend.Definition(typeof(T).Name);
+            onComplete(json == null ? null : ATDefinition<T>.FromJson(json));
+        });
     }
 }

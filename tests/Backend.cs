@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Writes the tournament server's file in the data folder, as its user would.
+/// </summary>
+static class Backend
+{
+    /// <summary>One tournament, "Weekly Cup", between the given days from now: 1st wins 1,000 coins,
+    /// 2nd to 5th 500; Asha has 120 and Ravi 5.</summary>
+    public static void Tournament(double startDays, double endDays, string requiredVersion = "1.9")
+    {
+        Func<double, string> date = days => DateTime.UtcNow.AddDays(days).ToString("yyyy-MM-ddTHH:mm:ssZ");
+        var file = new JObject
+        {
+            ["definitions"] = new JObject { ["BheemVersion"] = new JObject { ["bheemRequiredVersion"] = requiredVersion } },
+            ["prizes"] = JArray.Parse("[{'id':'gold','title':'1,000 Coins'},{'id':'silver','title':'500 Coins'}]"),
+            ["tournaments"] = new JArray(new JObject
+            {
+                ["id"] = "week1", ["title"] = "Weekly Cup", ["start"] = date(startDays), ["end"] = date(endDays),
+                ["prizeBundles"] = JArray.Parse("[{'rankFrom':1,'rankTo':1,'prizeIds':['gold']},{'rankFrom':2,'rankTo':5,'prizeIds':['silver']}]"),
+                ["players"] = JArray.Parse("[{'name':'Asha','score':120},{'name':'Ravi','score':5}]"),
+            }),
+        };
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "tournament-backend.json"), file.ToString());
+    }
+}
