@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-static class Kit
+public static class Kit
 {
     public static GameObject Obj(string name, Transform parent = null, bool active = true)
     {

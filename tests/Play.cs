@@ -47,12 +47,36 @@ sealed class Play
     {
         var control = Hero.PlayerControl;
         int kills = UserDataManager.Instance.gameResult.kills;
-        while (UserDataManager.Instance.gameResult.kills == kills)
+        for (int tries = 0; UserDataManager.Instance.gameResult.kills == kills; tries++)
         {
+            Assert.True(tries < 10, "no kill");
             Until(() => control.LeftRangeProperties.EnemyTargetTransform || control.RightRangeProperties.EnemyTargetTransform, 20);
             Do(control.RightRangeProperties.EnemyTargetTransform ? "tap RightPunchButton" : "tap LeftPunchButton", "wait 0.5");
         }
         return this;
+    }
+
+    /// <summary>Stops the spawners, so a test brings its own enemies.</summary>
+    public Play Quiet()
+    {
+        EnemySpawnManager.Instance.enabled = false;
+        foreach (var enemy in Enemies.ToList()) enemy.Disable();
+        return this;
+    }
+
+    /// <summary>Spawns one enemy through the spawner on that side and stands it x from the hero.</summary>
+    public EnemyBehaviour Spawn(float x, float speed = 0)
+    {
+        int count = EnemyManager.Instance.Enemies.Count;
+        for (int tries = 0; EnemyManager.Instance.Enemies.Count == count; tries++)
+        {
+            Assert.True(tries < 3, "nothing spawned");
+            if (x < 0) EnemySpawnManager.Instance.LeftSpawn(speed, 1000 + 10 * count);
+            else EnemySpawnManager.Instance.RightSpawn(speed, 1000 + 10 * count);
+        }
+        var enemy = Enemies.Last();
+        enemy.transform.position = new Vector3(Hero.transform.position.x + x, 0, 0);
+        return enemy;
     }
 
     public System.Collections.Generic.IEnumerable<EnemyBehaviour> Enemies { get { return EnemyManager.Instance.Enemies; } }
