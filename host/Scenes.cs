@@ -86,8 +86,8 @@ public static partial class Scenes
         var loading = Keep("LoadingPanel");
         var loadingScreen = Kit.Obj("LoadingScreen", loading);
         loading.AddComponent<LoadingPanel>().Set("loadingScreen", loadingScreen).Set("loadingText", Kit.Label(loadingScreen, "LoadingText"));
-        Overlays.Add(loadingScreen);
         Overlays.Add(popup);
+        Overlays.Add(loadingScreen);
     }
 
     static NavigationPanel Nav(GameObject parent, UnityEngine.Events.UnityAction onBack = null)

@@ -89,7 +89,7 @@ sealed class Play
         foreach (var command in commands)
         {
             var answer = Game.Command(command);
-            Assert.True(answer.Length == 0 || command == "show", command + ": " + answer);
+            Assert.True(answer.Length == 0 || command == "show", command + ": " + answer + "\n" + Screen);
         }
         return this;
     }

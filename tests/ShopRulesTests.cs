@@ -1,0 +1,36 @@
+using Xunit;
+
+/// <summary>
+/// The rules of spending: boosters beyond the balance and equipped items taken off.
+/// </summary>
+public class ShopRulesTests
+{
+    [Fact]
+    public void A_booster_beyond_the_balance_refunds_the_picks_and_opens_the_coin_shop() => Fresh.Run(() =>
+    {
+        var play = Play.Returning().Do("tap PlayButton", "wait 1", "tap MoreCoinsBooster", "tap MorePowerBooster", "tap ShieldBooster");
+        Assert.Equal(40, play.Coins);
+        play.Do("tap FullPowerBooster");
+        Assert.Equal("NOT ENOUGH COINS", play.Text("PopupTitle"));
+        Assert.Equal(40, play.Coins);
+        play.Do("tap PopupOkButton", "wait 1");
+        Assert.Equal(200, play.Coins);
+        Assert.Contains("scene: ShopScene", play.Screen);
+        Assert.Equal("COINS", play.Text("ShopTitle"));
+        play.NoErrors();
+    });
+
+    [Fact]
+    public void Taking_off_the_equipped_item_empties_its_slot() => Fresh.Run(() =>
+    {
+        var play = Play.Returning(300).Do("tap ShopButton", "wait 1", "tap Sky Dragons", "tap Flame Dragon", "tap PopupOkButton", "tap PopupOkButton", "wait 0.5");
+        Assert.Equal("Flame", UserDataManager.Instance.dragonEquip.equippedItemCode);
+        Assert.Contains("\"Flame Dragon | EQUIPPED\"", play.Screen);
+        play.Do("tap Flame Dragon");
+        Assert.Equal("UNEQUIP", play.Text("PopupOkButtonLabel"));
+        play.Do("tap PopupOkButton", "wait 0.5");
+        Assert.Equal(string.Empty, SaveCore.GetDragonEquip().equippedItemCode);
+        Assert.Contains("\"Flame Dragon | EQUIP\"", play.Screen);
+        play.NoErrors();
+    });
+}
