@@ -33,4 +33,15 @@ public class ShopRulesTests
         Assert.Contains("\"Flame Dragon | EQUIP\"", play.Screen);
         play.NoErrors();
     });
+
+    [Fact]
+    public void A_purchase_the_store_pays_grants_its_coins() => Fresh.Run(() =>
+    {
+        var play = Play.Returning().Do("tap ShopButton", "wait 1", "tap Coins");
+        UnityEngine.Purchasing.UnityPurchasing.PayNextPurchase = true;
+        play.Do("tap Bag of Coins", "tap PopupOkButton");
+        Assert.Equal("RECEIVED", play.Text("PopupTitle"));
+        Assert.Equal(500, play.Coins);
+        play.NoErrors();
+    });
 }
