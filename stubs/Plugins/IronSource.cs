@@ -38,7 +38,7 @@ public class IronSource
         IronSourceEvents.onRewardedVideoAdOpenedEvent?.Invoke();
         IronSourceEvents.onRewardedVideoAdStartedEvent?.Invoke();
         IronSourceEvents.onRewardedVideoAdEndedEvent?.Invoke();
-        IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement("DefaultRewardedVideo", "Virtual Item", 1));
+        IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement());
         IronSourceEvents.onRewardedVideoAdClosedEvent?.Invoke();
     }
 
@@ -82,32 +82,16 @@ public static class IronSourceEvents
 
 public class IronSourcePlacement
 {
-    readonly string placementName, rewardName;
-    readonly int rewardAmount;
-
-    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount)
-    {
-        this.placementName = placementName;
-        this.rewardName = rewardName;
-        this.rewardAmount = rewardAmount;
-    }
-
-    public string getPlacementName() { return placementName; }
-    public string getRewardName() { return rewardName; }
-    public int getRewardAmount() { return rewardAmount; }
 }
 
 public class IronSourceError
 {
-    readonly int code;
     readonly string description;
 
     public IronSourceError(int code, string description)
     {
-        this.code = code;
-        this.description = description;
+        this.description = code + ": " + description;
     }
 
-    public int getCode() { return code; }
     public string getDescription() { return description; }
 }

@@ -93,7 +93,6 @@ namespace UnityEngine
 
     public class StateMachineBehaviour : ScriptableObject
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
         public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
@@ -102,8 +101,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string name, machine;
-        public float length { get; internal set; }
-        public float normalizedTime { get; internal set; }
         public bool IsName(string n) { return name != null && (n == name || n == machine + "." + name || n == "Base Layer." + name); }
     }
 
@@ -116,7 +113,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
-        public float speed = 1;
         [NonSerialized] readonly Dictionary<string, AnimatorControllerParameter> declared = new Dictionary<string, AnimatorControllerParameter>();
         [NonSerialized] readonly Dictionary<string, object> values = new Dictionary<string, object>();
         [NonSerialized] readonly Dictionary<string, List<StateMachineBehaviour>> machines = new Dictionary<string, List<StateMachineBehaviour>>();
@@ -142,19 +138,17 @@ namespace UnityEngine
         T Get<T>(string n) { return values.TryGetValue(n, out var v) && v is T t ? t : default(T); }
 
         public void SetTrigger(string n) { Set(n, AnimatorControllerParameterType.Trigger, true); }
-        public void ResetTrigger(string n) { Set(n, AnimatorControllerParameterType.Trigger, false); }
         public void SetBool(string n, bool value) { Set(n, AnimatorControllerParameterType.Bool, value); }
         public bool GetBool(string n) { return Get<bool>(n); }
         public void SetFloat(string n, float value) { Set(n, AnimatorControllerParameterType.Float, value); }
         public float GetFloat(string n) { return Get<float>(n); }
         public void SetInteger(string n, int value) { Set(n, AnimatorControllerParameterType.Int, value); }
-        public int GetInteger(string n) { return Get<int>(n); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Init();
             return current == null ? new AnimatorStateInfo()
-                : new AnimatorStateInfo { name = current.name, machine = current.machine, length = current.length, normalizedTime = current.length > 0 ? time / current.length : 1 };
+                : new AnimatorStateInfo { name = current.name, machine = current.machine };
         }
 
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return new AnimatorTransitionInfo { userName = transitionName }; }
@@ -211,7 +205,7 @@ namespace UnityEngine
             if (runtimeAnimatorController == null) return;
             Init();
             transitionName = null;
-            time += dt * speed;
+            time += dt;
             var state = current;
             foreach (var e in state.events.Where(e => e.Key > eventsFrom && e.Key <= time).ToList())
             {

@@ -70,7 +70,6 @@ namespace UnityEngine
         [NonSerialized] public bool isPlaying;
         public MainModule main { get { return new MainModule { system = this }; } }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
     }
 
     public class Sprite : Object { }
@@ -89,6 +88,5 @@ namespace UnityEngine
     public class CanvasGroup : Component
     {
         public float alpha = 1;
-        public bool interactable = true;
     }
 }

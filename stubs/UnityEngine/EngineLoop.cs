@@ -17,7 +17,6 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> timedDestroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
-        static readonly List<Action> endOfFrame = new List<Action>();
         static int suspendWake;
         static bool buildingAsset;
         static string pendingScene;
@@ -121,8 +120,6 @@ namespace UnityEngine
             foreach (var b in behaviours) if (b.started && b.isActiveAndEnabled && !b.destroyed) Call(b, "LateUpdate");
             foreach (var b in ActiveBehaviours()) if (b.started && b.isActiveAndEnabled) Call(b, "OnGUI");
             ProcessDestroys();
-            foreach (var action in endOfFrame.ToList()) action();
-            endOfFrame.Clear();
             if (pendingScene != null) LoadSceneNow(pendingScene);
         }
 
@@ -131,8 +128,6 @@ namespace UnityEngine
         {
             foreach (var b in ActiveBehaviours()) if (b.isActiveAndEnabled) Call(b, message, args);
         }
-
-        internal static void AtEndOfFrame(Action action) { endOfFrame.Add(action); }
 
         static List<MonoBehaviour> ActiveBehaviours()
         {

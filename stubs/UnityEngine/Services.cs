@@ -125,7 +125,6 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { Put(key, value); }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) ? Convert.ToString(v) : defaultValue; }
         public static void SetString(string key, string value) { Put(key, value); }
-        public static void Save() { }
     }
 
     public static class Resources
