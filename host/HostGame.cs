@@ -95,9 +95,9 @@ public sealed class HostGame
         return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name);
     }
 
-    static string[] Labels(Button button)
+    static Text[] Labels(Button button)
     {
-        return button.GetComponentsInChildren<Text>().Where(t => t.enabled && t.text.Length > 0).Select(t => t.text.Trim()).ToArray();
+        return button.GetComponentsInChildren<Text>().Where(t => t.enabled && t.text.Length > 0).ToArray();
     }
 
     /// <summary>An active, interactable button on the object of that name, else one showing that label.</summary>
@@ -105,7 +105,7 @@ public sealed class HostGame
     {
         var buttons = UnityEngine.Object.FindObjectsOfType<Button>().Where(CanTap).ToList();
         return buttons.FirstOrDefault(b => b.name == name)
-            ?? buttons.FirstOrDefault(b => Labels(b).Any(l => string.Equals(l, name, StringComparison.OrdinalIgnoreCase)));
+            ?? buttons.FirstOrDefault(b => Labels(b).Any(l => string.Equals(l.text.Trim(), name, StringComparison.OrdinalIgnoreCase)));
     }
 
     /// <summary>A button takes a tap when it is active, enabled and interactable, its canvas takes
@@ -133,7 +133,10 @@ public sealed class HostGame
             if (t.enabled && t.GetComponentInParent<Button>() == null && t.text.Length > 0)
                 text.Append("text " + t.name + ": " + t.text.Replace("\n", " / ") + "\n");
         foreach (var b in UnityEngine.Object.FindObjectsOfType<Button>())
-            text.Append("button " + b.name + " \"" + string.Join(" | ", Labels(b)).Replace("\n", " / ") + "\"" + (CanTap(b) ? "" : " (can't tap)") + "\n");
+        {
+            var labels = Labels(b).Select(t => t.name + " \"" + t.text.Replace("\n", " / ") + "\"").ToArray();
+            text.Append("button " + b.name + (CanTap(b) ? "" : " (can't tap)") + (labels.Length > 0 ? ": " + string.Join(", ", labels) : "") + "\n");
+        }
         foreach (var s in UnityEngine.Object.FindObjectsOfType<Slider>())
             text.Append("slider " + s.name + ": " + s.normalizedValue.ToString("0.##", CultureInfo.InvariantCulture) + "\n");
         foreach (var g in GUILayout.Drawn) text.Append("gui " + g.Replace("\n", " / ") + "\n");

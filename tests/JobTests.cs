@@ -195,13 +195,13 @@ public class JobTests
         play.Do("tap Health Recovery 1", "tap PopupOkButton", "tap PopupOkButton", "wait 0.5");
         Assert.Equal(420, play.Coins);
         Assert.True(play.CanTap("Health Recovery 2"));
-        Assert.Contains("\"Health Recovery 1 | UNLOCKED\"", play.Screen);
+        Assert.Contains("EntryTitle \"Health Recovery 1\", EntryCostText \"UNLOCKED\"", play.Screen);
 
         play.Do("tap BackButton", "tap Costumes", "tap Dark Costume", "tap PopupOkButton", "tap PopupOkButton", "wait 0.5");
         play.Do("tap Honey Costume", "tap PopupOkButton", "tap PopupOkButton", "wait 0.5");
         Assert.Equal(120, play.Coins);
-        Assert.Contains("\"Dark Costume | EQUIP\"", play.Screen);
-        Assert.Contains("\"Honey Costume | EQUIPPED\"", play.Screen);
+        Assert.Contains("EntryTitle \"Dark Costume\", EntryCostText \"EQUIP\"", play.Screen);
+        Assert.Contains("EntryTitle \"Honey Costume\", EntryCostText \"EQUIPPED\"", play.Screen);
         Assert.Equal("Honey", UserDataManager.Instance.costumeEquip.equippedItemCode);
 
         play.Do("tap BackButton", "tap Coins", "tap Coin Chest", "tap PopupOkButton", "tap PopupOkButton", "wait 0.5");
@@ -222,18 +222,18 @@ public class JobTests
     public void Worlds_are_unlocked_for_coins_selected_and_played() => Fresh.Run(() =>
     {
         var play = Play.Returning(400).Do("tap WorldsButton", "wait 0.5");
-        Assert.Contains("button World_skyislands \"SKY ISLANDS | ACTIVE\"", play.Screen);
-        Assert.Contains("button World_frozenpeaks \"FROZEN PEAKS | 300\"", play.Screen);
-        Assert.Contains("button World_lavacaves \"FIND THE LAVA KEY\"", play.Screen);
-        Assert.Contains("button World_cloudcastle \"\"", play.Screen);
+        Assert.Contains("button World_skyislands: WorldTitle \"SKY ISLANDS\", WorldCostText \"ACTIVE\"", play.Screen);
+        Assert.Contains("button World_frozenpeaks: WorldTitle \"FROZEN PEAKS\", WorldCostText \"300\"", play.Screen);
+        Assert.Contains("button World_lavacaves: WorldTitle \"FIND THE LAVA KEY\"\n", play.Screen);
+        Assert.Contains("button World_cloudcastle\n", play.Screen);
 
         play.Do("tap World_frozenpeaks", "tap PopupOkButton", "wait 0.5");
         Assert.Equal(100, play.Coins);
-        Assert.Contains("button World_cloudcastle \"CLOUD CASTLE | 600\"", play.Screen);
+        Assert.Contains("button World_cloudcastle: WorldTitle \"CLOUD CASTLE\", WorldCostText \"600\"", play.Screen);
         play.Do("tap World_cloudcastle", "tap PopupOkButton");
         Assert.Equal("NOT ENOUGH COINS", play.Text("PopupTitle"));
         play.Do("tap PopupCloseButton", "wait 0.5", "tap World_frozenpeaks");
-        Assert.Contains("button World_frozenpeaks \"FROZEN PEAKS | ACTIVE\"", play.Screen);
+        Assert.Contains("button World_frozenpeaks: WorldTitle \"FROZEN PEAKS\", WorldCostText \"ACTIVE\"", play.Screen);
         Assert.Equal("Icy peaks with faster enemies.", play.Text("WorldDescription"));
 
         play.Do("tap CloseWorldsButton").IntoRun();
@@ -269,7 +269,7 @@ public class JobTests
         Assert.True(play.Logged("IronSource: rewarded video shown"));
         Assert.Equal(50, play.Coins);
         Assert.Equal("You received 50 coins!", play.Text("PopupMessage"));
-        Assert.Contains("button CoinContainer \"50\"", play.Screen);
+        Assert.Contains("CoinText \"50\"", play.Screen);
         play.NoErrors();
     });
 

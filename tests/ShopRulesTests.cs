@@ -25,12 +25,12 @@ public class ShopRulesTests
     {
         var play = Play.Returning(300).Do("tap ShopButton", "wait 1", "tap Sky Dragons", "tap Flame Dragon", "tap PopupOkButton", "tap PopupOkButton", "wait 0.5");
         Assert.Equal("Flame", UserDataManager.Instance.dragonEquip.equippedItemCode);
-        Assert.Contains("\"Flame Dragon | EQUIPPED\"", play.Screen);
+        Assert.Contains("EntryTitle \"Flame Dragon\", EntryCostText \"EQUIPPED\"", play.Screen);
         play.Do("tap Flame Dragon");
         Assert.Equal("UNEQUIP", play.Text("PopupOkButtonLabel"));
         play.Do("tap PopupOkButton", "wait 0.5");
         Assert.Equal(string.Empty, SaveCore.GetDragonEquip().equippedItemCode);
-        Assert.Contains("\"Flame Dragon | EQUIP\"", play.Screen);
+        Assert.Contains("EntryTitle \"Flame Dragon\", EntryCostText \"EQUIP\"", play.Screen);
         play.NoErrors();
     });
 
