@@ -139,7 +139,7 @@ public sealed class HostGame
         }
         foreach (var s in UnityEngine.Object.FindObjectsOfType<Slider>())
             text.Append("slider " + s.name + ": " + s.normalizedValue.ToString("0.##", CultureInfo.InvariantCulture) + "\n");
-        foreach (var g in GUILayout.Drawn) text.Append("gui " + g.Replace("\n", " / ") + "\n");
+        foreach (var g in GUILayout.Drawn.Where(g => g.Length > 0)) text.Append("gui " + g.Replace("\n", " / ") + "\n");
         var hero = GameObject.FindGameObjectWithTag("Player");
         if (hero != null)
         {
