@@ -21,8 +21,8 @@ static class ATBackend
         public string id, title, start, end;
         public List<GetMatchDetailsResponse_PrizeBundle> prizeBundles = new List<GetMatchDetailsResponse_PrizeBundle>();
         public List<Score> players = new List<Score>();
-        public DateTime Start { get { return DateTime.Parse(start, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal); } }
-        public DateTime End { get { return DateTime.Parse(end, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal); } }
+        public DateTime Start { get { return ParseDate(start); } }
+        public DateTime End { get { return ParseDate(end); } }
         public bool IsLive { get { return Start <= DateTime.Now && DateTime.Now < End; } }
     }
 
@@ -41,6 +41,12 @@ static class ATBackend
         public string playerId, playerName;
         public List<Entry> entries = new List<Entry>();
         public List<Award> awards = new List<Award>();
+    }
+
+    /// <summary>Dates are ISO 8601; one without a zone is UTC.</summary>
+    internal static DateTime ParseDate(string date)
+    {
+        return DateTime.Parse(date, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
     }
 
     static string DataFile

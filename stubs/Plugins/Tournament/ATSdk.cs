@@ -2,7 +2,6 @@
 // in-process backend in ATBackend.cs instead of a server. See README.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 
 namespace ATP.AT_Tournament
@@ -14,11 +13,6 @@ public class ATDefinition<T> where T : ATDefinition<T>
 {
     public string ToJson() { return JsonUtility.ToJson(this); }
     public static T FromJson(string json) { return JsonUtility.FromJson<T>(json); }
-
-    protected static DateTime ParseDate(string date)
-    {
-        return DateTime.Parse(date, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
-    }
 }
 
 [Serializable]
@@ -38,7 +32,7 @@ public class GetTournamentListResponse_Tournament : ATDefinition<GetTournamentLi
     public string dateEnd;
     public GetMatchDetailsResponse_PrizeBundle[] prizeBundles;
 
-    public DateTime DateStart { get { return ParseDate(dateStart); } }
+    public DateTime DateStart { get { return ATBackend.ParseDate(dateStart); } }
 }
 
 [Serializable]
@@ -50,7 +44,7 @@ public class GetMatchDetailsResponse_TournamentDetails : ATDefinition<GetMatchDe
     public string dateEnd;
     public GetMatchDetailsResponse_PrizeBundle[] prizeBundles;
 
-    public DateTime DateEnd { get { return ParseDate(dateEnd); } }
+    public DateTime DateEnd { get { return ATBackend.ParseDate(dateEnd); } }
 }
 
 [Serializable]
