@@ -175,6 +175,8 @@ public class JobTests
         Assert.Equal(result.maxCombo.ToString(), play.Text("PayoutMaxCombo"));
         Assert.Equal(coins.ToString(), play.Text("PayoutCoins"));
         Assert.Equal(balance + coins, play.Coins);
+        play.Do("wait 8");
+        Assert.Equal(play.Coins.ToString(), play.Text("PayoutTotalCoins"));
         Assert.Equal(score, Social.Scores.Values.Single());
         Assert.NotEmpty(Social.Progress);
 

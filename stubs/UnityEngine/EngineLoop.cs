@@ -18,6 +18,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
         static int suspendWake;
+        static long waitsBegun;
         static bool buildingAsset;
         static string pendingScene;
 
@@ -273,7 +274,7 @@ namespace UnityEngine
 
         static void StepCoroutines()
         {
-            foreach (var co in coroutines.ToList())
+            foreach (var co in coroutines.OrderBy(c => c.waitBegun).ToList())
             {
                 if (co.done || co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
                 if (IsWaiting(co)) continue;
@@ -305,6 +306,7 @@ namespace UnityEngine
                 if (current is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.waitingFor = current;
                 co.yieldFrame = Time.frameCount;
+                co.waitBegun = ++waitsBegun;
                 if (current is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
                 return;
             }
@@ -321,6 +323,7 @@ namespace UnityEngine
         internal object waitingFor;
         internal int yieldFrame;
         internal float resumeAt;
+        internal long waitBegun;
         internal bool done;
     }
 
