@@ -24,7 +24,11 @@ public static partial class Scenes
     public static void Boot()
     {
         RegisterPrefabs();
-        EngineLoop.RegisterScene(Main, BuildMain);
+        EngineLoop.RegisterScene(Main, () =>
+        {
+            if (Object.FindObjectOfType<UserDataManager>() == null) BuildPersistent();
+            BuildMain();
+        });
         EngineLoop.RegisterScene(Booster, BuildBooster);
         EngineLoop.RegisterScene(Gameplay, BuildGameplay);
         EngineLoop.RegisterScene(Shop, BuildShop);
@@ -34,7 +38,6 @@ public static partial class Scenes
             Kit.Camera("Main Camera");
             new GameObject("AdsTester").AddComponent<AdsTester>();
         });
-        EngineLoop.Build(BuildPersistent);
     }
 
     static string[] TutorialTexts(string part)
@@ -50,7 +53,7 @@ public static partial class Scenes
         return go;
     }
 
-    /// <summary>The objects that live across scenes.</summary>
+    /// <summary>The objects that live across scenes, built with the main scene the first time it loads.</summary>
     static void BuildPersistent()
     {
         Keep("UserDataManager").AddComponent<UserDataManager>();

@@ -278,7 +278,9 @@ public class JobTests
     [Fact]
     public void The_ads_test_screen_inits_validates_and_shows_ads_then_exits_to_the_main_scene() => Fresh.Run(() =>
     {
-        var play = Play.Start(Scenes.AdsTest);
+        var play = Play.Start(Scenes.AdsTest).Do("gui SHOW IRONSOURCE REWARDED", "wait 0.2");
+        Assert.False(play.Logged("IronSource: init"));
+        Assert.False(play.Logged("IronSource: rewarded video shown"));
         play.Do("gui INIT IRONSOURCE", "gui VALIDATE IRONSOURCE", "gui SHOW IRONSOURCE REWARDED", "gui SHOW IRONSOURCE INTERSTITIAL", "gui LOAD APPNEXT", "wait 0.2");
         Assert.True(play.Logged("IronSource: integration valid"));
         Assert.True(play.Logged("IronSource: rewarded video shown"));
