@@ -229,9 +229,8 @@ public class ATSampleFlow : MonoBehaviour
             TournamentPanel.Instance.ShowOverlayWarning(string.Format("Super Bheem will be back in... {0}", tournament.DateStart.ToTimeRemaining()), false);
         }
 
-        // Only the time of day is kept and the date is dropped, so a tournament starting days from
-        // now is scheduled by its clock time alone.
-        TimeSpan matchStartTime = tournament.DateStart.TimeOfDay;
+        // The delay is the time left until the tournament starts.
+        TimeSpan matchStartTime = tournament.DateStart - DateTime.Now;
         // Id 2 is shared with the tournament-end notification in ShowLoaderboard, so whichever is
         // scheduled last replaces the other.
         Singleton<NotificationTest>.Instance.OneTimeBigIcon(2, matchStartTime, "Tournament begins!", "Compete and ladder up in the leaderboard!", new Color32(255, 68, 68, 255));
@@ -308,7 +307,7 @@ public class ATSampleFlow : MonoBehaviour
             Manager<AdditionalInfoPanel>.Instance.CloseMiniAdditionalInfo();
 
         //Tournament has ended - 
-        TimeSpan matchEndTime = TournamentManager.CurrentMatch.tournamentDetails.DateEnd.TimeOfDay;
+        TimeSpan matchEndTime = TournamentManager.CurrentMatch.tournamentDetails.DateEnd - DateTime.Now;
         // The notification text depends on whether the player holds a prize at the moment the
         // leaderboard is shown.
         if (TournamentPanel.PlayerHasPrize == true)

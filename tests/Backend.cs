@@ -26,4 +26,11 @@ static class Backend
         };
         File.WriteAllText(Path.Combine(Application.persistentDataPath, "tournament-backend.json"), file.ToString());
     }
+
+    /// <summary>The delay of the reminder scheduled under that id.</summary>
+    public static TimeSpan ReminderDelay(int id)
+    {
+        var notification = NotificationTest.Instance.Scheduled[id];
+        return TimeSpan.Parse(notification.Substring(notification.LastIndexOf("(after ") + 7).TrimEnd(')'));
+    }
 }

@@ -319,6 +319,7 @@ public class JobTests
         play.Do("tap TournamentHomeButton", "wait 1");
         Assert.Contains("text PlayerName: Ace", play.Screen);
         Assert.Contains("Tournament has ended!", NotificationTest.Instance.Scheduled[2]);
+        Assert.InRange(Backend.ReminderDelay(2), System.TimeSpan.FromDays(1.99), System.TimeSpan.FromDays(2));
         play.NoErrors();
     });
 }

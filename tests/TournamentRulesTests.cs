@@ -14,6 +14,7 @@ public class TournamentRulesTests
         var play = Play.Returning().Do("wait 0.5");
         Assert.StartsWith("SUPER BHEEM WILL BE BACK IN... 1D 1", play.Text("TournamentOverlayText"));
         Assert.StartsWith("Tournament begins!", NotificationTest.Instance.Scheduled[2]);
+        Assert.InRange(Backend.ReminderDelay(2), System.TimeSpan.FromDays(1.49), System.TimeSpan.FromDays(1.5));
         Assert.False(play.CanTap("TournamentPlayButton"));
         play.NoErrors();
     });
