@@ -225,7 +225,9 @@ public class PlayerBehaviour : MonoBehaviour
         SkyDragonPanel.Instance.skyDragonButton.interactable = true;
         GameplayScreen.Instance.gameplayPanel.AddHealth(0);
         PlayerHealth = 1;
-        IsHurt = false;
+        // The stun ends at once: PlayerController.Update then clears IsHurt and plays or drops a
+        // punch pressed while dead.
+        StunTime = 0;
 
         Manager<CameraController>.Instance.EnableWorldUICamera(true);
         StartCoroutine(Reviving());

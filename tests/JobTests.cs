@@ -121,14 +121,14 @@ public class JobTests
         var play = Play.Returning().IntoRun();
         play.Until(() => play.Hero.PlayerHealth == 0, 60);
         Assert.True(Time.timeScale < 1);
-        play.Until(() => play.CanTap("ReviveButton"), 5);
+        play.Do("tap RightPunchButton").Until(() => play.CanTap("ReviveButton"), 5);
         play.Do("wait 1.5");
         Assert.Equal("Revive ( 4 secs)", play.Text("ReviveButtonLabel"));
         play.Do("tap ReviveButton");
         Assert.True(play.Logged("IronSource: rewarded video shown"));
         Assert.Equal(1, play.Hero.PlayerHealth);
         Assert.False(play.Hero.CharacterAnimator.GetBool("Death"));
-        play.Until(() => Time.timeScale == 1, 2);
+        play.Until(() => Time.timeScale == 1, 2).Kill();
 
         play.Until(() => play.Hero.PlayerHealth == 0, 60).Until(() => play.Text("PayoutScore") != null, 10);
         Assert.False(play.CanTap("ReviveButton"));
