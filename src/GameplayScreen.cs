@@ -28,7 +28,7 @@ public class GameplayScreen : Screen<GameplayScreen>
     public void Retry()
     {
         Time.timeScale = 1;
-        Load();
+        UI.BoosterScreen.Load();
     }
 
     public void Exit()

@@ -138,7 +138,9 @@ public class JobTests
     [Fact]
     public void Going_to_the_background_pauses_the_run_and_options_retry_or_exit_it() => Fresh.Run(() =>
     {
-        var play = Play.Returning().IntoRun();
+        var play = Play.Returning().Do("tap PlayButton", "wait 1", "tap FullPowerBooster", "tap PlayButton", "wait 1");
+        play.Until(() => play.Hero.IsIntroDone);
+        Assert.Equal(120, play.Coins);
         play.Until(() => play.Enemies.Any(), 10).Do("pause");
         var enemy = play.Enemies.First();
         float x = enemy.transform.position.x;
@@ -154,6 +156,9 @@ public class JobTests
         Assert.NotEqual(x, enemy.transform.position.x);
 
         play.Do("tap OptionsButton", "tap RetryButton", "wait 1");
+        Assert.Contains("scene: BoosterScene", play.Screen);
+        Assert.Equal(40, play.Coins);
+        play.Do("tap PlayButton", "wait 1");
         Assert.Contains("scene: GameplayScene", play.Screen);
         Assert.Empty(play.Enemies);
         play.Do("tap OptionsButton", "tap ExitButton", "wait 1");

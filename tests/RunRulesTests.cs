@@ -129,7 +129,7 @@ public class RunRulesTests
 
         UserDataManager.Instance.Unlock("healthrecovery1");
         UserDataManager.Instance.Unlock("healthrecovery2");
-        play.Do("tap OptionsButton", "tap RetryButton", "wait 1");
+        play.Do("tap OptionsButton", "tap RetryButton", "wait 1", "tap PlayButton", "wait 1");
         play.Until(() => play.Hero.IsIntroDone);
         Assert.Equal(60, GameManager.Instance.ScoreNeedToRecoverHealth);
         play.NoErrors();
@@ -151,7 +151,7 @@ public class RunRulesTests
         Assert.Equal(3, play.Hero.PlayerHealth);
 
         UserDataManager.Instance.EquipCostume("Dark");
-        play.Do("tap OptionsButton", "tap RetryButton", "wait 1").Until(() => play.Hero.IsIntroDone).Quiet();
+        play.Do("tap OptionsButton", "tap RetryButton", "wait 1", "tap PlayButton", "wait 1").Until(() => play.Hero.IsIntroDone).Quiet();
         var enemy = play.Spawn(2f);
         play.Do("wait 0.1", "tap RightPunchButton").Until(() => enemy.IsDead, 1);
         Assert.Equal(2, GameManager.Instance.ComboCounter);
