@@ -116,6 +116,7 @@ public class GameManager : Manager<GameManager>
 
       if (scoreCounter >= Singleton<WorldManager>.Instance.ScoreNeededToGetKey)
       {
+        Singleton<UserDataManager>.Instance.Unlock(Singleton<WorldManager>.Instance.CurrentWorld.keyUnlockable);
       }
 
       // Each milestone adds one health and moves the next milestone by the default step: with a

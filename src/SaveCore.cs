@@ -75,6 +75,16 @@ public static class SaveCore
         SaveEquip(item, "Costume");
     }
 
+    public static EquippableItem GetWorldEquip()
+    {
+        return LoadEquip("World");
+    }
+
+    public static void SaveWorldEquip(EquippableItem item)
+    {
+        SaveEquip(item, "World");
+    }
+
     public static OverallResultData GetOverallResult()
     {
         return JsonUtility.FromJson<OverallResultData>(PlayerPrefs.GetString("OverallResult", "{}"));

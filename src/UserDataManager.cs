@@ -177,6 +177,7 @@ public class UserDataManager : Singleton<UserDataManager>
         unlockedItems = SaveCore.GetUnlockables();
         dragonEquip = SaveCore.GetDragonEquip();
         costumeEquip = SaveCore.GetCostumeEquip();
+        worldEquip = SaveCore.GetWorldEquip();
         overallResult = SaveCore.GetOverallResult();
     }
 

@@ -95,6 +95,7 @@ public class WorldSelectPanel : QGMonobehaviour
     void Unlock(WorldSelectButton worldSelectButton)
     {
         Singleton<UserDataManager>.Instance.worldEquip.Unlock(worldSelectButton.config.code);
+        SaveCore.SaveWorldEquip(Singleton<UserDataManager>.Instance.worldEquip);
         for (int i = 0, count = worldSelectButtons.Length; i < count; i++)
         {
             IdentifyState(worldSelectButtons[i]);
@@ -106,6 +107,7 @@ public class WorldSelectPanel : QGMonobehaviour
         // The equipped code changes first, so ActiveWorldConfig and every button's state follow
         // the new world.
         Singleton<UserDataManager>.Instance.worldEquip.equippedItemCode = worldSelectButton.config.code;
+        SaveCore.SaveWorldEquip(Singleton<UserDataManager>.Instance.worldEquip);
         descriptionText.text = ActiveWorldConfig.description;
         GetComponent<Animator>().SetTrigger("TransitionIn");
 

@@ -226,27 +226,44 @@ public class JobTests
     });
 
     [Fact]
-    public void Worlds_are_unlocked_for_coins_selected_and_played() => Fresh.Run(() =>
+    public void Worlds_are_unlocked_for_coins_selected_played_and_kept_and_a_world_score_earns_its_key()
     {
-        var play = Play.Returning(400).Do("tap WorldsButton", "wait 0.5");
-        Assert.Contains("button World_skyislands: WorldTitle \"SKY ISLANDS\", WorldCostText \"ACTIVE\"", play.Screen);
-        Assert.Contains("button World_frozenpeaks: WorldTitle \"FROZEN PEAKS\", WorldCostText \"300\"", play.Screen);
-        Assert.Contains("button World_lavacaves: WorldTitle \"FIND THE LAVA KEY\"\n", play.Screen);
-        Assert.Contains("button World_cloudcastle\n", play.Screen);
+        var data = System.IO.Directory.CreateTempSubdirectory("game-test-").FullName;
+        Fresh.Run(() =>
+        {
+            var play = Play.Returning(200).Do("tap WorldsButton", "wait 0.5");
+            Assert.Contains("button World_skyislands: WorldTitle \"SKY ISLANDS\", WorldCostText \"ACTIVE\"", play.Screen);
+            Assert.Contains("button World_frozenpeaks: WorldTitle \"FROZEN PEAKS\", WorldCostText \"300\"", play.Screen);
+            Assert.Contains("button World_lavacaves: WorldTitle \"FIND THE LAVA KEY\"\n", play.Screen);
+            Assert.Contains("button World_cloudcastle\n", play.Screen);
 
-        play.Do("tap World_frozenpeaks", "tap PopupOkButton", "wait 0.5");
-        Assert.Equal(100, play.Coins);
-        Assert.Contains("button World_cloudcastle: WorldTitle \"CLOUD CASTLE\", WorldCostText \"600\"", play.Screen);
-        play.Do("tap World_cloudcastle", "tap PopupOkButton");
-        Assert.Equal("NOT ENOUGH COINS", play.Text("PopupTitle"));
-        play.Do("tap PopupCloseButton", "wait 0.5", "tap World_frozenpeaks");
-        Assert.Contains("button World_frozenpeaks: WorldTitle \"FROZEN PEAKS\", WorldCostText \"ACTIVE\"", play.Screen);
-        Assert.Equal("Icy peaks with faster enemies.", play.Text("WorldDescription"));
+            play.Do("tap CloseWorldsButton").IntoRun();
+            Assert.Equal("Sky Islands 1", LevelManager.Instance.CurrentLevelName);
+            GameManager.Instance.ScoreCounter = WorldManager.Instance.ScoreNeededToGetKey;
+            play.Do("tap OptionsButton", "tap ExitButton", "wait 1", "tap WorldsButton", "wait 0.5");
+            Assert.Contains("button World_lavacaves: WorldTitle \"LAVA CAVES\", WorldCostText \"500\"", play.Screen);
 
-        play.Do("tap CloseWorldsButton").IntoRun();
-        Assert.Equal("Frozen Peaks 1", LevelManager.Instance.CurrentLevelName);
-        play.NoErrors();
-    });
+            play.Do("tap World_frozenpeaks", "tap PopupOkButton", "wait 0.5");
+            Assert.Equal(100, play.Coins);
+            Assert.Contains("button World_cloudcastle: WorldTitle \"CLOUD CASTLE\", WorldCostText \"600\"", play.Screen);
+            play.Do("tap World_cloudcastle", "tap PopupOkButton");
+            Assert.Equal("NOT ENOUGH COINS", play.Text("PopupTitle"));
+            play.Do("tap PopupCloseButton", "wait 0.5", "tap World_frozenpeaks");
+            Assert.Contains("button World_frozenpeaks: WorldTitle \"FROZEN PEAKS\", WorldCostText \"ACTIVE\"", play.Screen);
+            Assert.Equal("Icy peaks with faster enemies.", play.Text("WorldDescription"));
+            play.NoErrors();
+        }, data);
+        Fresh.Run(() =>
+        {
+            var play = Play.Start().Do("tap WorldsButton", "wait 0.5");
+            Assert.Contains("button World_frozenpeaks: WorldTitle \"FROZEN PEAKS\", WorldCostText \"ACTIVE\"", play.Screen);
+            Assert.Contains("button World_cloudcastle: WorldTitle \"CLOUD CASTLE\", WorldCostText \"600\"", play.Screen);
+            Assert.Contains("button World_lavacaves: WorldTitle \"LAVA CAVES\", WorldCostText \"500\"", play.Screen);
+            play.Do("tap CloseWorldsButton").IntoRun();
+            Assert.Equal("Frozen Peaks 1", LevelManager.Instance.CurrentLevelName);
+            play.NoErrors();
+        }, data);
+    }
 
     [Fact]
     public void Options_keep_the_volumes_across_starts_show_credits_and_close_on_escape()
