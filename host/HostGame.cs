@@ -1,5 +1,6 @@
-// The engine's part of the start: registers the scenes, builds what lives across scenes, loads the
-// first scene and runs frames of 1/30 s; the typed commands stand in for the touch screen.
+// The engine's part of the start: registers the scenes (the main scene's first load also builds what
+// lives across scenes), loads the first scene and runs frames of 1/30 s; the typed commands stand in
+// for the touch screen.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
