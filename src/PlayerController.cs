@@ -321,7 +321,7 @@ public class PlayerController : MonoBehaviour
                 if (!TutorialManager.IsTutorialDone)
                 {
                     // During the tutorial, a miss makes the left target attack half a second
-                    // later. This depends on a left target still being set when the wait ends.
+                    // later, if a left target is set again by then.
                     StartCoroutine(DelayEnemyTutorialAttack());
                 }
 
@@ -348,7 +348,10 @@ public class PlayerController : MonoBehaviour
     {
         yield return new WaitForSeconds(0.5f);
 
-        LeftRangeProperties.EnemyTargetTransform.GetComponent<EnemyBehaviour>().EnemyAnimator.SetTrigger("Attack");
+        if (LeftRangeProperties.EnemyTargetTransform != null)
+        {
+            LeftRangeProperties.EnemyTargetTransform.GetComponent<EnemyBehaviour>().EnemyAnimator.SetTrigger("Attack");
+        }
     }
 
     /// <summary>
