@@ -35,8 +35,9 @@ public class FriendBoosterController : Screen<FriendBoosterController>
 
         // Replays picks saved from a previous visit with addNewChosenBoosters false, so the list
         // is not appended to while it is being iterated and nothing is counted twice. Coins are
-        // still taken again for each replayed pick once the tutorial is done.
-        for (int i = 0; i < Manager<FriendBoosterManager>.Instance.chosenFriendBoosters.Count; i++)
+        // still taken again for each replayed pick once the tutorial is done. A pick the coins no
+        // longer cover is removed from the list, so the loop runs from the end.
+        for (int i = Manager<FriendBoosterManager>.Instance.chosenFriendBoosters.Count - 1; i >= 0; i--)
         {
             FriendBoosterScriptableObject friend = Manager<FriendBoosterManager>.Instance.chosenFriendBoosters[i];
             UpdateSelectedBoosters(friend, i);
@@ -88,6 +89,7 @@ public class FriendBoosterController : Screen<FriendBoosterController>
         if (!TutorialManager.IsTutorialDone)
         {
             Manager<FriendBoosterManager>.Instance.chosenFriendBoosters.Clear();
+            selectedBoosters.Clear();
             fullPower.button.interactable = true;
             fullPower.costText.text = Manager<FriendBoosterManager>.Instance.friendBoosterDictionary[FriendBoosterType.FullPower].friendCost.ToString();
             fullPower.image.color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
@@ -367,6 +369,7 @@ public class FriendBoosterController : Screen<FriendBoosterController>
         friendBoosterUIElement.costLayoutGroup.enabled = true;
         friendBoosterUIElement.check.GetComponent<Image>().enabled = false;
         friendBoosterUIElement.coinImageGameObject.SetActive(true);
+        friendBoosterUIElement.costText.transform.parent.GetComponent<Image>().enabled = true;
         friendBoosterUIElement.image.color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
         friendBoosterUIElement.particle.SetActive(false);
         selectedBoosters.Remove(friendBoosterUIElement);

@@ -29,6 +29,8 @@ public class JobTests
         play.Do("tap FullPowerBooster");
         Assert.Equal(200, play.Coins);
         play.Do("tap PlayButton").Until(() => play.Text("TutorialStep0") != null);
+        play.Do("tap RightPunchButton", "wait 0.6", "tap OptionsButton", "tap RetryButton", "wait 1", "tap FullPowerBooster", "tap PlayButton");
+        play.Until(() => play.Text("TutorialStep0") != null);
         for (int step = 0; step < 4; step++) play.Do("tap NextTutorialButton");
         play.Until(() => play.Text("TutorialStep4") != null).Do("tap RightPunchButton");
         play.Until(() => play.Text("TutorialStep5") != null).Do("tap NextTutorialButton", "tap NextTutorialButton");
@@ -50,6 +52,7 @@ public class JobTests
         Assert.False(play.CanTap("PayoutMainMenuButton"));
         play.Do("wait 7.5");
         Assert.Contains("scene: MainScene", play.Screen);
+        play.NoErrors();
     });
 
     [Fact]

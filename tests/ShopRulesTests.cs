@@ -21,6 +21,19 @@ public class ShopRulesTests
     });
 
     [Fact]
+    public void A_saved_pick_beyond_the_balance_is_dropped_and_the_other_picks_are_still_charged() => Fresh.Run(() =>
+    {
+        var play = Play.Returning().Do("tap PlayButton", "wait 1", "tap FullPowerBooster", "tap ShieldBooster", "tap PlayButton", "wait 1");
+        play.Until(() => play.Hero.IsIntroDone).Do("tap OptionsButton", "tap RetryButton", "wait 1");
+        Assert.Equal("NOT ENOUGH COINS", play.Text("PopupTitle"));
+        Assert.Equal(0, play.Coins);
+        play.Do("tap PopupCloseButton", "wait 0.5", "tap PlayButton", "wait 1").Until(() => play.Hero.IsIntroDone);
+        Assert.True(GameManager.Instance.HasShield);
+        Assert.NotEqual(SkyDragonPowerManager.Instance.SkyDragonPowerMaxAmount, SkyDragonPowerManager.Instance.SkyDragonPowerAmount);
+        play.NoErrors();
+    });
+
+    [Fact]
     public void Taking_off_the_equipped_item_empties_its_slot() => Fresh.Run(() =>
     {
         var play = Play.Returning(300).Do("tap ShopButton", "wait 1", "tap Sky Dragons", "tap Flame Dragon", "tap PopupOkButton", "tap PopupOkButton", "wait 0.5");
