@@ -1,5 +1,6 @@
 using ATP.AT_Tournament;
 using DarkTonic.MasterAudio;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,13 +17,13 @@ public class AdditionalInfoPanel : Manager<AdditionalInfoPanel>
     [SerializeField]
     Text additionalInfoTournamentTitle = null, titleText = null;
 
-    bool isPrizeGenerated = false;
+    HashSet<Transform> prizeGeneratedContents = new HashSet<Transform>();
 
     protected virtual void Start()
     {
         additionalInfoPanel.SetActive(false);
         miniAdditionalInfoPanel.SetActive(false);
-        isPrizeGenerated = false;
+        prizeGeneratedContents.Clear();
     }
     public void ShowAdditionalInfoPanel()
     {
@@ -63,9 +64,8 @@ public class AdditionalInfoPanel : Manager<AdditionalInfoPanel>
             return;
         }
 
-        if (isPrizeGenerated)
+        if (!prizeGeneratedContents.Add(scrollContent))
             return;
-        isPrizeGenerated = true;
 
         title.gameObject.SetActive(true);
         title.text = title == titleText ? details.title.ToUpper() : string.Format("{0} PRIZES", details.title.ToUpper());
@@ -74,10 +74,14 @@ public class AdditionalInfoPanel : Manager<AdditionalInfoPanel>
         {
             GetMatchDetailsResponse_PrizeBundle bundleDetail = details.prizeBundles[i];
             GetPrizeDetailsResponse prizeDetail = null;
+            string prizeTitles = string.Empty;
+            int prizeAmount = 0;
 
             for (int j = 0; j < bundleDetail.prizeIds.Length; j++)
             {
                 prizeDetail = ATPrizeDepot.Instance.GetPrizeDetails(bundleDetail.prizeIds[j]);
+                prizeTitles += (j > 0 ? ", " : string.Empty) + prizeDetail.title;
+                prizeAmount += prizeDetail.title.GetAmount();
             }
 
             GameObject panelPrefab = GameObject.Instantiate(detailsPrefab, scrollContent);
@@ -85,7 +89,7 @@ public class AdditionalInfoPanel : Manager<AdditionalInfoPanel>
             Text rankingText = panelPrefab.transform.GetChild(0).GetChild(0).GetComponent<Text>();
             Text prizeText = panelPrefab.transform.GetChild(0).GetChild(2).GetComponent<Text>();
             rankingText.text =bundleDetail.rankFrom == bundleDetail.rankTo ? bundleDetail.rankFrom.ToOrdinal() : string.Format("{0} - {1}", bundleDetail.rankFrom.ToOrdinal(), bundleDetail.rankTo.ToOrdinal());
-            prizeText.text = title == titleText ? prizeDetail.title.GetAmount().ToString() : prizeDetail.title;
+            prizeText.text = title == titleText ? prizeAmount.ToString() : prizeTitles;
         }
     }
 }

@@ -8,8 +8,8 @@ using UnityEngine;
 /// </summary>
 static class Backend
 {
-    /// <summary>One tournament, "Weekly Cup", between the given days from now: 1st wins 1,000 coins,
-    /// 2nd to 5th 500; Asha has 120 and Ravi 5.</summary>
+    /// <summary>One tournament, "Weekly Cup", between the given days from now: 1st wins 1,000 and 500
+    /// coins, 2nd to 5th 500, 6th to 9th nothing; Asha has 120 and Ravi 5.</summary>
     public static void Tournament(double startDays, double endDays, string requiredVersion = "1.9")
     {
         Func<double, string> date = days => DateTime.UtcNow.AddDays(days).ToString("yyyy-MM-ddTHH:mm:ssZ");
@@ -20,7 +20,7 @@ static class Backend
             ["tournaments"] = new JArray(new JObject
             {
                 ["id"] = "week1", ["title"] = "Weekly Cup", ["start"] = date(startDays), ["end"] = date(endDays),
-                ["prizeBundles"] = JArray.Parse("[{'rankFrom':1,'rankTo':1,'prizeIds':['gold']},{'rankFrom':2,'rankTo':5,'prizeIds':['silver']}]"),
+                ["prizeBundles"] = JArray.Parse("[{'rankFrom':1,'rankTo':1,'prizeIds':['gold','silver']},{'rankFrom':2,'rankTo':5,'prizeIds':['silver']},{'rankFrom':6,'rankTo':9,'prizeIds':[]}]"),
                 ["players"] = JArray.Parse("[{'name':'Asha','score':120},{'name':'Ravi','score':5}]"),
             }),
         };

@@ -325,6 +325,7 @@ public class JobTests
         var play = Play.Returning().Do("wait 0.5");
         Assert.Equal("WELCOME!", play.Text("PopupTitle"));
         play.Do("tap PopupOkButton", "wait 0.5");
+        Assert.Contains("text PrizeRank: 1st\ntext PrizeText: 1500", play.Screen);
         Assert.Contains("text PrizeRank: 2nd - 5th", play.Screen);
         Assert.Contains("text PrizeText: 500", play.Screen);
         play.Do("tap TournamentPlayButton", "type NameInput Ace", "tap SubmitNameButton", "wait 0.1", "tap PopupOkButton", "wait 1");
