@@ -305,10 +305,10 @@ public class ShopPanel : QGMonobehaviour
                 case ShopItemType.Equippable:
                     entryButton.entryButton.interactable = true;
                     entryButton.costContainer.color = entryButton.spriteImage.color = new Color(1f, 1f, 1f, 1f);
-                    // Items priced as CurrencyType.Equipped always show as equipped. Any other
-                    // button in the same slot still marked Equipped is then cleared, so each slot
-                    // shows at most one equipped item.
-                    if (GetUserEquippedItem(entryButton.config.itemInfo.equipSlot) == entryButton.config.itemInfo.targetItem || entryButton.config.itemInfo.currencyType == CurrencyType.Equipped)
+                    // Items priced as CurrencyType.Equipped show as equipped while nothing else
+                    // holds their slot. Any other button in the same slot still marked Equipped is
+                    // then cleared, so each slot shows at most one equipped item.
+                    if (GetUserEquippedItem(entryButton.config.itemInfo.equipSlot) == entryButton.config.itemInfo.targetItem || (entryButton.config.itemInfo.currencyType == CurrencyType.Equipped && !GetUserEquippedItem(entryButton.config.itemInfo.equipSlot).HasValue()))
                     {
                         entryButton.ChangeState(ShopEntryButtonState.Equipped);
 
@@ -333,7 +333,7 @@ public class ShopPanel : QGMonobehaviour
                     }
                     else
                     {
-                        if (IsUserUnlockedEquppableItem(entryButton.config.itemInfo.targetItem, entryButton.config.itemInfo.equipSlot) || entryButton.config.itemInfo.currencyType == CurrencyType.Unlocked)
+                        if (IsUserUnlockedEquppableItem(entryButton.config.itemInfo.targetItem, entryButton.config.itemInfo.equipSlot) || entryButton.config.itemInfo.currencyType == CurrencyType.Unlocked || entryButton.config.itemInfo.currencyType == CurrencyType.Equipped)
                         {
                             entryButton.ChangeState(ShopEntryButtonState.Equippable);
                         }
@@ -361,6 +361,9 @@ public class ShopPanel : QGMonobehaviour
         }
         else
         {
+            // The reused template may still carry a locked item's dimmed look.
+            entryButton.entryButton.interactable = true;
+            entryButton.costContainer.color = entryButton.spriteImage.color = new Color(1f, 1f, 1f, 1f);
             entryButton.ChangeState(ShopEntryButtonState.Openable);
         }
     }
@@ -487,7 +490,7 @@ public class ShopPanel : QGMonobehaviour
                 && e.currentState == ShopEntryButtonState.Equipped)
             {
                 Unequip(e);
-                SendDataToFlurryAnalytics(ShopActions.Unequipped.ToString(), entryButton.config.entryInfo.title);
+                SendDataToFlurryAnalytics(ShopActions.Unequipped.ToString(), e.config.entryInfo.title);
             }
         }
     }
