@@ -27,6 +27,7 @@ public class TournamentPanel : Screen<TournamentPanel>
     protected bool isOpenTournamentButtonClicked;
 
     private ScrollItemStayAide scrollAide = new ScrollItemStayAide();
+    private string tournamentEndDateLabel;
 
     public static bool PlayerHasPrize { get; set; }
     public bool IsTournamentDetected { get; set; }
@@ -42,6 +43,7 @@ public class TournamentPanel : Screen<TournamentPanel>
             tournamentPanelAnimator = GetComponent<Animator>();
         }
         isPlayButtonClicked = false;
+        tournamentEndDateLabel = tournamentEndDate ? tournamentEndDate.text : null;
         Hide();
     }
 
@@ -112,7 +114,7 @@ public class TournamentPanel : Screen<TournamentPanel>
         // An empty title falls back to the default weekly text.
         tournamentTitle.text = TournamentManager.CurrentMatch.tournamentDetails.title.HasValue() ? TournamentManager.CurrentMatch.tournamentDetails.title.ToUpper() : "WEEKLY LEADERBOARD TOURNAMENT";
         if(tournamentEndDate)
-            tournamentEndDate.text +=  TournamentManager.CurrentMatch.tournamentDetails.DateEnd.ToTimeRemaining();
+            tournamentEndDate.text = tournamentEndDateLabel + TournamentManager.CurrentMatch.tournamentDetails.DateEnd.ToTimeRemaining();
         tournamentTitle.gameObject.SetActive(true);
         SetActiveTournamentDetails(true);
         if(tournamentHomeButton)
