@@ -42,9 +42,9 @@ public class RevivePanel : UI.Abstract.Screen<RevivePanel>
     {
         // Shows the whole seconds remaining, rounded up. For example, 2.3 seconds left shows 3,
         // and 0.4 shows 1. The text is rebuilt only when that number changes.
-        if(timeDisplayed != (int)timeRemaining + 1)
+        if(timeDisplayed != Mathf.CeilToInt(timeRemaining))
         {
-            timeDisplayed = (int)timeRemaining + 1;
+            timeDisplayed = Mathf.CeilToInt(timeRemaining);
 
             reviveText.text = "Revive ( " + timeDisplayed;
             reviveText.text += timeDisplayed > 1 ? " secs)" : " sec)";

@@ -156,6 +156,7 @@ namespace UnityEngine
         }
         public static float Tan(float f) { return (float)Math.Tan(f); }
         public static float Log10(float f) { return (float)Math.Log10(f); }
+        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
     }
 
     public static class Random
