@@ -216,9 +216,8 @@ public class GameplayPanel : MonoBehaviour
     }
 
 	/// <summary>
-	/// Hit particles return to the pool after they finish only once the tutorial is done. During
-	/// the tutorial only the tutorial prefab is kept, as the single hint, and any other particle
-	/// stays out of the pool.
+	/// Hit particles return to the pool after they finish. During the tutorial the tutorial prefab
+	/// is kept instead, as the single hint.
 	/// </summary>
 	IEnumerator SpawningAttackButtonHitParticle(Transform sourceTransform, GameObject prefab)
 	{
@@ -228,7 +227,7 @@ public class GameplayPanel : MonoBehaviour
 
 		Singleton<ScreenSpaceManager>.Instance.MoveTo(go.transform, toScreenSpace);
 		var ps = go.GetComponentInChildren<ParticleSystem>();
-		if( ps != null && TutorialManager.IsTutorialDone)
+		if( ps != null && (TutorialManager.IsTutorialDone || prefab != attackButtonTutorialParticleConfig.prefab))
 		{
 			yield return new WaitForSeconds(duration);
 			PoolManager.Instance.ReturnObject(go);
