@@ -353,8 +353,8 @@ namespace UI.Panel
                     ScreenSpaceManager.Instance.MoveTowards(go.transform, fromScreenSpace, toScreenSpace, 15.0f, duration);
                     Destroy(go, duration);
                     // The running total shown when each orb lands, interpolated from startTotal
-                    // toward endTotal. It never quite reaches endTotal, so line 316 sets the exact
-                    // final value.
+                    // toward endTotal. It never quite reaches endTotal, so the real total is written
+                    // once more after the loop.
                     var earned = (int)Mathf.Lerp((float)startTotal, (float)endTotal, (float)i / (float)spawnCount);
                     StartCoroutine(SpawningEndOrb(duration, toScreenSpace, earned));
                 }
