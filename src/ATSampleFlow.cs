@@ -231,7 +231,7 @@ public class ATSampleFlow : MonoBehaviour
 
         // The delay is the time left until the tournament starts.
         TimeSpan matchStartTime = tournament.DateStart - DateTime.Now;
-        // Id 2 is shared with the tournament-end notification in ShowLoaderboard, so whichever is
+        // Id 2 is shared with the tournament-end notification in ShowLeaderboard, so whichever is
         // scheduled last replaces the other.
         Singleton<NotificationTest>.Instance.OneTimeBigIcon(2, matchStartTime, "Tournament begins!", "Compete and ladder up in the leaderboard!", new Color32(255, 68, 68, 255));
     }
@@ -257,7 +257,7 @@ public class ATSampleFlow : MonoBehaviour
 
         TournamentPanel.Instance.SetMatchDetails(match);
         // Requests the top 50 leaderboard entries, together with their prizes.
-        ATSampleFlowHelper.RequestLeaderboardWithPrize(match, 50, ShowLoaderboard);
+        ATSampleFlowHelper.RequestLeaderboardWithPrize(match, 50, ShowLeaderboard);
 
     }
 
@@ -285,7 +285,7 @@ public class ATSampleFlow : MonoBehaviour
         }
     }
 
-    void ShowLoaderboard(LeaderboardItemWithPrize[] leaderboards)
+    void ShowLeaderboard(LeaderboardItemWithPrize[] leaderboards)
     {
         if (this == null)
         {

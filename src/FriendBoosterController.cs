@@ -131,15 +131,15 @@ public class FriendBoosterController : Screen<FriendBoosterController>
     /// Removes old listeners before adding one, so a second call on the same element does not make
     /// one click buy twice.
     /// </summary>
-    private void SetFriendBooster(FriendBoosterScriptableObject friend, FriendBoosterUIElement friendBoosterUIelement)
+    private void SetFriendBooster(FriendBoosterScriptableObject friend, FriendBoosterUIElement friendBoosterUIElement)
     {
-        friendBoosterUIelement.costText.text = friend.friendCost.ToString();
-        friendBoosterUIelement.friend = friend;
-        friendBoosterUIelement.check.GetComponent<Image>().enabled = false;
-        friendBoosterUIelement.button.onClick.RemoveAllListeners();
-        friendBoosterUIelement.button.onClick.AddListener(() =>
+        friendBoosterUIElement.costText.text = friend.friendCost.ToString();
+        friendBoosterUIElement.friend = friend;
+        friendBoosterUIElement.check.GetComponent<Image>().enabled = false;
+        friendBoosterUIElement.button.onClick.RemoveAllListeners();
+        friendBoosterUIElement.button.onClick.AddListener(() =>
         {
-            BuyBooster(friendBoosterUIelement);
+            BuyBooster(friendBoosterUIElement);
         });
     }
 
@@ -341,10 +341,10 @@ public class FriendBoosterController : Screen<FriendBoosterController>
         var prefab = boosterButtonHitParticleConfig.prefab;
         if (prefab != null)
         {
-            Vector3 spawnPoisition = RectTransformUtility.WorldToScreenPoint(Camera.main, sourceRect.position);
+            Vector3 spawnPosition = RectTransformUtility.WorldToScreenPoint(Camera.main, sourceRect.position);
 
             GameObject buttonHitGo = GameObject.Instantiate(prefab) as GameObject;
-            Singleton<ScreenSpaceManager>.Instance.MoveTo(buttonHitGo.transform, spawnPoisition);
+            Singleton<ScreenSpaceManager>.Instance.MoveTo(buttonHitGo.transform, spawnPosition);
             ParticleSystem particle = buttonHitGo.GetComponentInChildren<ParticleSystem>();
             if (particle != null)
             {

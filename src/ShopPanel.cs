@@ -333,7 +333,7 @@ public class ShopPanel : QGMonobehaviour
                     }
                     else
                     {
-                        if (IsUserUnlockedEquppableItem(entryButton.config.itemInfo.targetItem, entryButton.config.itemInfo.equipSlot) || entryButton.config.itemInfo.currencyType == CurrencyType.Unlocked || entryButton.config.itemInfo.currencyType == CurrencyType.Equipped)
+                        if (IsUserUnlockedEquippableItem(entryButton.config.itemInfo.targetItem, entryButton.config.itemInfo.equipSlot) || entryButton.config.itemInfo.currencyType == CurrencyType.Unlocked || entryButton.config.itemInfo.currencyType == CurrencyType.Equipped)
                         {
                             entryButton.ChangeState(ShopEntryButtonState.Equippable);
                         }
@@ -450,7 +450,7 @@ public class ShopPanel : QGMonobehaviour
                 break;
             case ShopItemType.Equippable:
                 entryButton.ChangeState(ShopEntryButtonState.Equippable);
-                UserUnlockEquppableItem(entryButton.config.itemInfo.targetItem, entryButton.config.itemInfo.equipSlot);
+                UserUnlockEquippableItem(entryButton.config.itemInfo.targetItem, entryButton.config.itemInfo.equipSlot);
                 GenericPopupManager.Instance.Show(
                     new PopupMessage(
                         "UNLOCKED",
@@ -519,7 +519,7 @@ public class ShopPanel : QGMonobehaviour
         }
     }
 
-    public void UserUnlockEquppableItem(string code, EquipSlot equipSlot)
+    public void UserUnlockEquippableItem(string code, EquipSlot equipSlot)
     {
         switch (equipSlot)
         {
@@ -532,7 +532,7 @@ public class ShopPanel : QGMonobehaviour
         }
     }
 
-    public bool IsUserUnlockedEquppableItem(string code, EquipSlot equipSlot)
+    public bool IsUserUnlockedEquippableItem(string code, EquipSlot equipSlot)
     {
         switch (equipSlot)
         {
