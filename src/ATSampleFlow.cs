@@ -45,10 +45,10 @@ public class ATSampleFlow : MonoBehaviour
             ATSampleFlowHelper.FindUnclaimedPrize((GetMatchDetailsResponse_AwardedPrize prize) =>
             {
                 ClaimPrize(prize, 
-                    ((GetMatchDetailsResponse_AwardedPrize pdr) => {
+                    ((GetMatchDetailsResponse_AwardedPrize claimedPrize) => {
                         // A null result means the claim failed, so no popup or coin reward is
                         // shown.
-                        if (pdr == null)
+                        if (claimedPrize == null)
                         {
                             return;
                         }

@@ -183,8 +183,8 @@ public class EnemySpawnManager : Manager<EnemySpawnManager>
       var enemyPrefab = enemySelected.enemyPrefab;
 
       // The prefab's own position is added as an offset from the spawn point.
-      var temp = Manager<PoolManager>.Instance.ReuseEnemyObject(enemyPrefab, spawnPosition + enemyPrefab.transform.position, Quaternion.identity);
-      var enemyBehaviour = temp.GetComponent<EnemyBehaviour>();
+      var enemyObject = Manager<PoolManager>.Instance.ReuseEnemyObject(enemyPrefab, spawnPosition + enemyPrefab.transform.position, Quaternion.identity);
+      var enemyBehaviour = enemyObject.GetComponent<EnemyBehaviour>();
       enemyBehaviour.Initialize(enemySelected.enemyName, enemySelected.enemyType, enemySelected.enemyScoreToGive);
       enemyBehaviour.EnemyDirection = enemyDirection;
       enemyBehaviour.Speed = speed;

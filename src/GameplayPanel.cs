@@ -378,7 +378,7 @@ public class GameplayPanel : MonoBehaviour
 	{
 		// Decided before the overwrite: true only when the combo drops from above 1, so the exit
 		// animation is not played for a combo that never showed.
-		bool combotemp = GameResult.combo > amount && GameResult.combo > 1;
+		bool isComboDropping = GameResult.combo > amount && GameResult.combo > 1;
 		GameResult.combo = amount;
 		if (GameResult.combo > GameResult.maxCombo)
 		{
@@ -396,7 +396,7 @@ public class GameplayPanel : MonoBehaviour
 			comboAnimator.SetTrigger("ComboIn");
 			comboText.text = amount.ToString();
         }
-        else if (GameResult.combo == 0 && combotemp)
+        else if (GameResult.combo == 0 && isComboDropping)
         {
             comboAnimator.SetTrigger("ComboOut");
             if (isScoreMultiplierUpdated)

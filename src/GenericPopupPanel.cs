@@ -32,11 +32,11 @@ public class GenericPopupPanel : MonoBehaviour
 	{
 		// Binds the canvas to the first camera that renders this object's layer, so the popup
 		// draws on the right camera in any scene.
-		var cam = FindObjectsOfType<Camera>();
+		var cameras = FindObjectsOfType<Camera>();
 		int bitmask = 1 << gameObject.layer;
-		for( int i = 0, length = cam.Length; i < length; i++ )
+		for( int i = 0, length = cameras.Length; i < length; i++ )
 		{
-			Camera c = cam[i];
+			Camera c = cameras[i];
 			if( ( c.cullingMask & bitmask ) > 0 )
 			{
                 GetComponentInChildren<Canvas>().worldCamera = c;

@@ -43,16 +43,16 @@ public class PurchaseManager : Singleton<PurchaseManager>, IStoreListener
 
         var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
         #region AUTO CONFIGURE
-        var all_cons = ShopConfig.GetAllConsumables();
-        for (int i = 0, len = all_cons.Count; i < len; i++)
+        var consumables = ShopConfig.GetAllConsumables();
+        for (int i = 0, len = consumables.Count; i < len; i++)
         {
-            builder.AddProduct(bundleIdentifier + "." + all_cons[i].itemInfo.productCode, ProductType.Consumable);
+            builder.AddProduct(bundleIdentifier + "." + consumables[i].itemInfo.productCode, ProductType.Consumable);
         }
 
-        var all_non_cons = ShopConfig.GetAllNonConsumables();
-        for (int i = 0, len = all_non_cons.Count; i < len; i++)
+        var nonConsumables = ShopConfig.GetAllNonConsumables();
+        for (int i = 0, len = nonConsumables.Count; i < len; i++)
         {
-            builder.AddProduct(bundleIdentifier + "." + all_non_cons[i].itemInfo.productCode, ProductType.NonConsumable);
+            builder.AddProduct(bundleIdentifier + "." + nonConsumables[i].itemInfo.productCode, ProductType.NonConsumable);
         }
         #endregion
 

@@ -34,10 +34,10 @@ public class ShopPanel : QGMonobehaviour
         {
             currentShopEntryGroup = shopConfig.FindGroupEntry(UI.ShopScreen.targetGroup);
         }
-        string LogDate = System.DateTime.Now.ToString("dd/MM/yyyy");
+        string logDate = System.DateTime.Now.ToString("dd/MM/yyyy");
         FlurryAnalytics.Instance.LogEventWithParameters("EnterStore", new Dictionary<string, string>()
         {
-            {"Date", LogDate},
+            {"Date", logDate},
             {"AppVersion", VersionChecker.Instance.CurrentVersionName},
             {"UserID", SystemInfo.deviceUniqueIdentifier},
             {"SessionID", "YOUR_FLURRY_API_KEY"},
@@ -112,9 +112,9 @@ public class ShopPanel : QGMonobehaviour
     /// </summary>
     void FillContent(ShopEntryConfig shopEntryGroup, ShopEntryButton prefab, Transform parent)
     {
-        int L = shopEntryGroup.entries.Length;
+        int entryCount = shopEntryGroup.entries.Length;
 
-        for (int i = 0; i < L; i++)
+        for (int i = 0; i < entryCount; i++)
         {
             ShopEntryConfig config = shopEntryGroup.entries[i];
             ShopEntryButton entryButton = null;
@@ -228,10 +228,10 @@ public class ShopPanel : QGMonobehaviour
     {
         for (int i = container.transform.childCount - 1; i >= 0; i--)
         {
-            ShopEntryButton e = container.transform.GetChild(i).GetComponent<ShopEntryButton>();
-            if (e != null)
+            ShopEntryButton childButton = container.transform.GetChild(i).GetComponent<ShopEntryButton>();
+            if (childButton != null)
             {
-                IdentifyState(e);
+                IdentifyState(childButton);
             }
         }
     }
@@ -312,22 +312,22 @@ public class ShopPanel : QGMonobehaviour
                     {
                         entryButton.ChangeState(ShopEntryButtonState.Equipped);
 
-                        int l = container.transform.childCount;
-                        for (int i = 0; i < l; i++)
+                        int childCount = container.transform.childCount;
+                        for (int i = 0; i < childCount; i++)
                         {
                             // This assumes every child carries a ShopEntryButton, unlike
                             // RefreshAllState, which checks for null.
-                            ShopEntryButton e = container.transform.GetChild(i).GetComponent<ShopEntryButton>();
+                            ShopEntryButton otherButton = container.transform.GetChild(i).GetComponent<ShopEntryButton>();
 
-                            if (e == entryButton)
+                            if (otherButton == entryButton)
                                 continue;
 
 
-                            if (e.config.itemInfo.itemType == ShopItemType.Equippable
-                                && e.config.itemInfo.equipSlot == entryButton.config.itemInfo.equipSlot
-                                && e.currentState == ShopEntryButtonState.Equipped)
+                            if (otherButton.config.itemInfo.itemType == ShopItemType.Equippable
+                                && otherButton.config.itemInfo.equipSlot == entryButton.config.itemInfo.equipSlot
+                                && otherButton.currentState == ShopEntryButtonState.Equipped)
                             {
-                                Unequip(e);
+                                Unequip(otherButton);
                             }
                         }
                     }
@@ -476,21 +476,21 @@ public class ShopPanel : QGMonobehaviour
         entryButton.ChangeState(ShopEntryButtonState.Equipped);
         SetUserEquipItem(entryButton.config.itemInfo.targetItem, entryButton.config.itemInfo.equipSlot);
 
-        int l = container.transform.childCount;
-        for (int i = 0; i < l; i++)
+        int childCount = container.transform.childCount;
+        for (int i = 0; i < childCount; i++)
         {
-            ShopEntryButton e = container.transform.GetChild(i).GetComponent<ShopEntryButton>();
+            ShopEntryButton otherButton = container.transform.GetChild(i).GetComponent<ShopEntryButton>();
 
-            if (e == entryButton)
+            if (otherButton == entryButton)
                 continue;
 
 
-            if (e.config.itemInfo.itemType == ShopItemType.Equippable
-                && e.config.itemInfo.equipSlot == entryButton.config.itemInfo.equipSlot
-                && e.currentState == ShopEntryButtonState.Equipped)
+            if (otherButton.config.itemInfo.itemType == ShopItemType.Equippable
+                && otherButton.config.itemInfo.equipSlot == entryButton.config.itemInfo.equipSlot
+                && otherButton.currentState == ShopEntryButtonState.Equipped)
             {
-                Unequip(e);
-                SendDataToFlurryAnalytics(ShopActions.Unequipped.ToString(), e.config.entryInfo.title);
+                Unequip(otherButton);
+                SendDataToFlurryAnalytics(ShopActions.Unequipped.ToString(), otherButton.config.entryInfo.title);
             }
         }
     }

@@ -268,9 +268,9 @@ public class TournamentPanel : Screen<TournamentPanel>
     /// </summary>
     protected void ValidateVersion(System.Action onComplete)
     {
-        Singleton<VersionChecker>.Instance.IsValidVersion((bool IsValidVersion) =>
+        Singleton<VersionChecker>.Instance.IsValidVersion((bool isValidVersion) =>
         {
-            if (IsValidVersion)
+            if (isValidVersion)
             {
                 onComplete();
             }

@@ -174,9 +174,9 @@ namespace UI.Panel
                               {
                                   payoutButtons.WillEnableButtons(false, true);
 
-                                  var t = new PopupMessage("Error!", "There is an error in sending your score. Would you like to try again?", "OK", cancelButtonText: "CANCEL");
+                                  var errorMessage = new PopupMessage("Error!", "There is an error in sending your score. Would you like to try again?", "OK", cancelButtonText: "CANCEL");
 
-                                  GenericPopupManager.Instance.Show(t, onOk: () =>
+                                  GenericPopupManager.Instance.Show(errorMessage, onOk: () =>
                                   {
                                       // The loading overlay is hidden before the retry because
                                       // SubmitScore shows it again straight away.
@@ -470,12 +470,12 @@ namespace UI.Panel
             /// The tournament flag decides whether play or compete is shown. Passing false for
             /// willEnable hides everything, including double coins.
             /// </summary>
-            public void WillEnableButtons(bool willEnable, bool IsTournamentMode)
+            public void WillEnableButtons(bool willEnable, bool isTournamentMode)
                 {
                     shopButton.gameObject.SetActive(willEnable);
                     mainMenuButton.gameObject.SetActive(willEnable);
-                    playButton.gameObject.SetActive(willEnable && !IsTournamentMode);
-                    competeButton.gameObject.SetActive(willEnable && IsTournamentMode);
+                    playButton.gameObject.SetActive(willEnable && !isTournamentMode);
+                    competeButton.gameObject.SetActive(willEnable && isTournamentMode);
                     doubleCoins.gameObject.SetActive(willEnable);
                 }
         }
