@@ -81,7 +81,6 @@ public class CameraController : Manager<CameraController> {
     /// tan(fov) before scaling by -0.5.
     /// </summary>
     private float GetOffsetY(float viewportY, float fov) {
-        Vector3 vector3 = cameraHolderTransform.position;
         float distance = -cameraHolderTransform.position.z;
         float screenHeight = Mathf.Tan(fov * Mathf.Deg2Rad);
         float adjustedDistance = distance - (4 / screenHeight);
@@ -94,10 +93,7 @@ public class CameraController : Manager<CameraController> {
     /// frame.
     /// </summary>
     private void LateUpdate() {
-        Transform player = playerBehaviour.PlayerControl.PlayerTransform;
-
-        Vector3 desiredPosition = player.position + offset;
-        // Eases localPosition toward offset alone; the computed desiredPosition is not used here.
+        // Eases localPosition toward offset alone; the hero's position is not added here.
         Vector3 smoothedPosition = Vector3.Lerp(cameraHolderTransform.localPosition, offset, smoothSpeed * Time.deltaTime);
         cameraHolderTransform.localPosition = smoothedPosition;
 

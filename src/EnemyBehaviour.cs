@@ -172,7 +172,7 @@ public class EnemyBehaviour : PoolObject {
 
         IsDead = false;
 
-        healthBarOutline.effectDistance = healthBarOutline.effectDistance = Vector2.one * 0.05f;
+        healthBarOutline.effectDistance = Vector2.one * 0.05f;
         healthBarOutline.effectColor = new Color32(0, 255, 255, 128);
     }
 

@@ -309,9 +309,9 @@ public class FriendBoosterController : Screen<FriendBoosterController>
                 // panel coin display is refreshed.
                 if (!TutorialManager.IsTutorialDone && Screen<TutorialBoosterScreen>.Instance.CurrentTutorialIndex == 0)
                 {
-                    (Screen<BoosterScreen>.Instance.navPanel).UpdateCoin(Singleton<UserDataManager>.Instance.Coin);
-                    (Screen<TutorialBoosterScreen>.Instance.nextTutorialButton).SetActive(true);
-                    (Screen<TutorialBoosterScreen>.Instance).NextTutorial();
+                    Screen<BoosterScreen>.Instance.navPanel.UpdateCoin(Singleton<UserDataManager>.Instance.Coin);
+                    Screen<TutorialBoosterScreen>.Instance.nextTutorialButton.SetActive(true);
+                    Screen<TutorialBoosterScreen>.Instance.NextTutorial();
                 }
             }
         }
@@ -343,7 +343,7 @@ public class FriendBoosterController : Screen<FriendBoosterController>
         {
             Vector3 spawnPosition = RectTransformUtility.WorldToScreenPoint(Camera.main, sourceRect.position);
 
-            GameObject buttonHitGo = GameObject.Instantiate(prefab) as GameObject;
+            GameObject buttonHitGo = GameObject.Instantiate(prefab);
             Singleton<ScreenSpaceManager>.Instance.MoveTo(buttonHitGo.transform, spawnPosition);
             ParticleSystem particle = buttonHitGo.GetComponentInChildren<ParticleSystem>();
             if (particle != null)

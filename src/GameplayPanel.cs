@@ -294,8 +294,7 @@ public class GameplayPanel : MonoBehaviour
 	{
         for (int i = 0; i < hearts.Count; i++)
 		{
-			Heart heart = hearts[i].GetComponent<Heart>();
-			heart.CheckHealth(health);
+			hearts[i].CheckHealth(health);
         }
 	}
 

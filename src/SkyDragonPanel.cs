@@ -114,7 +114,7 @@ public class SkyDragonPanel : Singleton<SkyDragonPanel>
 
         // The fill counts down as power rises: amount 30 of 100 gives 1 - 0.3 = 0.7, and a full
         // gauge gives 0 or less.
-        skyDragonFill.fillAmount = 1 - (float)Manager<SkyDragonPowerManager>.Instance.SkyDragonPowerAmount / (float)Manager<SkyDragonPowerManager>.Instance.SkyDragonPowerMaxAmount;
+        skyDragonFill.fillAmount = 1 - (float)Manager<SkyDragonPowerManager>.Instance.SkyDragonPowerAmount / Manager<SkyDragonPowerManager>.Instance.SkyDragonPowerMaxAmount;
 
 
         //Full power

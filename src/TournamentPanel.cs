@@ -76,7 +76,7 @@ public class TournamentPanel : Screen<TournamentPanel>
         if (leaderboards != null) {
 
             for (int i = 0; i < leaderboards.Length; i++) {
-                GameObject tournPlayerDetailPanelInstance = Instantiate (tournamentPlayerDetailPanelPrefab, tournamentScrollContent) as GameObject;
+                GameObject tournPlayerDetailPanelInstance = Instantiate (tournamentPlayerDetailPanelPrefab, tournamentScrollContent);
                 
                 // Rows rely on the prefab child order: 0 holds the rank text, 1 the prize icon and
                 // amount, 2 the name, 3 the score.

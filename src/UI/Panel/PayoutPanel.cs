@@ -355,7 +355,7 @@ namespace UI.Panel
                     // The running total shown when each orb lands, interpolated from startTotal
                     // toward endTotal. It never quite reaches endTotal, so the real total is written
                     // once more after the loop.
-                    var earned = (int)Mathf.Lerp((float)startTotal, (float)endTotal, (float)i / (float)spawnCount);
+                    var earned = (int)Mathf.Lerp(startTotal, endTotal, (float)i / spawnCount);
                     StartCoroutine(SpawningEndOrb(duration, toScreenSpace, earned));
                 }
 
