@@ -406,7 +406,7 @@ public class EnemyBehaviour : PoolObject {
                 IsPlayerInRange = enemyRange >= (playerPosition.x - (playerScale.x * 0.5f));
                 if (IsPlayerInRange) {
                     if (!TutorialManager.IsTutorialDone) {
-                        if (Screen<TutorialScreen>.Instance.CurrentTutorialIndex == 13 && !Screen<TutorialScreen>.Instance.tutorialHolders[Screen<TutorialScreen>.Instance.CurrentTutorialIndex].activeInHierarchy) {
+                        if (Screen<TutorialScreen>.Instance.CurrentTutorialIndex == TutorialManager.EnemyReachesStep && !Screen<TutorialScreen>.Instance.tutorialHolders[Screen<TutorialScreen>.Instance.CurrentTutorialIndex].activeInHierarchy) {
                             Screen<TutorialScreen>.Instance.ShowTutorial(Screen<TutorialScreen>.Instance.CurrentTutorialIndex);
                             Screen<GameplayScreen>.Instance.gameplayPanel.SpawnRightAttackButtonTutorialParticle();
                         }
@@ -491,7 +491,7 @@ public class EnemyBehaviour : PoolObject {
         Singleton<UserDataManager>.Instance.gameResult.hurtCount++;
 
         if (!TutorialManager.IsTutorialDone) {
-            if (Screen<TutorialScreen>.Instance.CurrentTutorialIndex == 13) {
+            if (Screen<TutorialScreen>.Instance.CurrentTutorialIndex == TutorialManager.EnemyReachesStep) {
                 Screen<TutorialScreen>.Instance.NextTutorial();
                 Screen<TutorialScreen>.Instance.nextTutorialButton.SetActive(true);
             }

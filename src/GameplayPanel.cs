@@ -124,12 +124,12 @@ public class GameplayPanel : MonoBehaviour
         // the enemy is stopped; step 11 blocks it outright.
         if (!TutorialManager.IsTutorialDone)
         {
-            if (TutorialScreen.Instance.CurrentTutorialIndex == 11)
+            if (TutorialScreen.Instance.CurrentTutorialIndex == TutorialManager.SkyDragonStep)
             {
                 return;
             }
-            else if (!(TutorialScreen.Instance.CurrentTutorialIndex == 7 && TutorialManager.Instance.IsStopEnemy)
-                && TutorialScreen.Instance.CurrentTutorialIndex != 15)
+            else if (!(TutorialScreen.Instance.CurrentTutorialIndex == TutorialManager.LeftPunchStep && TutorialManager.Instance.IsStopEnemy)
+                && TutorialScreen.Instance.CurrentTutorialIndex != TutorialManager.LastLeftPunchStep)
             {
                 return;
             }
@@ -151,18 +151,18 @@ public class GameplayPanel : MonoBehaviour
         {
             // Steps 7 and 11 block right punches entirely, so step 7 can only be cleared with the
             // left button.
-            if (TutorialScreen.Instance.CurrentTutorialIndex == 11 || TutorialScreen.Instance.CurrentTutorialIndex == 7)
+            if (TutorialScreen.Instance.CurrentTutorialIndex == TutorialManager.SkyDragonStep || TutorialScreen.Instance.CurrentTutorialIndex == TutorialManager.LeftPunchStep)
             {
                 return;
             }
-            else if(TutorialScreen.Instance.CurrentTutorialIndex == 13 && playerBehaviour.PlayerControl.LeftRangeProperties.EnemyTargetTransform &&
+            else if(TutorialScreen.Instance.CurrentTutorialIndex == TutorialManager.EnemyReachesStep && playerBehaviour.PlayerControl.LeftRangeProperties.EnemyTargetTransform &&
                         playerBehaviour.PlayerControl.LeftRangeProperties.EnemyTargetTransform.GetComponent<EnemyBehaviour>().EnemyAnimator.GetFloat("Run") <= 0)
             {
                 PoolManager.Instance.ReturnObject(tutorialButtonParticle);
             }
             // Every right punch while the enemy is stopped advances the tutorial, whatever the
             // current step is.
-            if(TutorialScreen.Instance.CurrentTutorialIndex == 4 || TutorialManager.Instance.IsStopEnemy)
+            if(TutorialScreen.Instance.CurrentTutorialIndex == TutorialManager.RightPunchStep || TutorialManager.Instance.IsStopEnemy)
             {
                 TutorialScreen.Instance.nextTutorialButton.SetActive(true);
                 TutorialScreen.Instance.HideCurrentTutorial(TutorialScreen.Instance.CurrentTutorialIndex);

@@ -260,7 +260,7 @@ public class PlayerBehaviour : MonoBehaviour
     /// </summary>
     internal void PlayerGoBack()
     {
-        if (TutorialScreen.Instance.CurrentTutorialIndex == 11)
+        if (TutorialScreen.Instance.CurrentTutorialIndex == TutorialManager.SkyDragonStep)
         {
             StartCoroutine(WaitForPlayerToLand());
         }

@@ -190,7 +190,7 @@ public class SkyDragonPanel : Singleton<SkyDragonPanel>
 
         if (!TutorialManager.IsTutorialDone)
         {
-            if (UI.Abstract.Screen<TutorialScreen>.Instance.CurrentTutorialIndex != 11)
+            if (UI.Abstract.Screen<TutorialScreen>.Instance.CurrentTutorialIndex != TutorialManager.SkyDragonStep)
                 return;
             UI.Abstract.Screen<TutorialScreen>.Instance.HideCurrentTutorial(UI.Abstract.Screen<TutorialScreen>.Instance.CurrentTutorialIndex);
         }

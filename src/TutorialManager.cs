@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class TutorialManager : Manager<TutorialManager>
 {
-    const int RightPunchStep = 4, LeftPunchStep = 7, SkyDragonStep = 11, EnemyReachesStep = 13, LastLeftPunchStep = 15;
+    internal const int RightPunchStep = 4, LeftPunchStep = 7, SkyDragonStep = 11, EnemyReachesStep = 13, LastLeftPunchStep = 15;
 
     public static bool IsTutorialDone
     {
