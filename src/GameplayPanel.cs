@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DarkTonic.MasterAudio;
-using UX = UnityEngine.UI;
+using UnityEngine.UI;
 
 /*
  * Controls the gameplay panel
@@ -22,15 +22,15 @@ public class GameplayPanel : MonoBehaviour
 	[SerializeField]
 	private GameObject heart;
 	[SerializeField]
-	private UX.Text scoreText;
+	private Text scoreText;
 	[SerializeField]
-	private UX.Text coinText;
+	private Text coinText;
 	[SerializeField]
-	private UX.Text comboText;
+	private Text comboText;
 	[SerializeField]
-	private UX.Button leftPunchButton;
+	private Button leftPunchButton;
 	[SerializeField]
-	private UX.Button rightPunchButton;
+	private Button rightPunchButton;
 	[SerializeField]
 	private GameObject comboContainer;
 	[SerializeField]
@@ -433,7 +433,7 @@ public class GameplayPanel : MonoBehaviour
             }
 
             // Needs a child named "ScoreMultiplierText" that has a Text component.
-            DarkTonic.MasterAudio.DTMonoHelper.GetChildTransform(scoreMultiplierContainer.transform, "ScoreMultiplierText").GetComponent<UX.Text>().text = amount.ToString();
+            DarkTonic.MasterAudio.DTMonoHelper.GetChildTransform(scoreMultiplierContainer.transform, "ScoreMultiplierText").GetComponent<Text>().text = amount.ToString();
         }
     }
 
