@@ -41,7 +41,7 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     private Queue<PlayerBehaviour.CharacterDirection> directionQueue;
 
-    private bool doUpdateSkyDragonPower;
+    private bool hasUpdatedSkyDragonPower;
 
     [System.Serializable]
     internal class PlayerRangeProperties
@@ -115,12 +115,12 @@ public class PlayerController : MonoBehaviour
 
             // Pushes the stored sky dragon power to the panel once, on the first frame after the
             // intro.
-            if (doUpdateSkyDragonPower == false)
+            if (hasUpdatedSkyDragonPower == false)
             {
                 SkyDragonPanel.Instance.UpdateSkyDragonPowerAmount(
                     Manager<SkyDragonPowerManager>.Instance.SkyDragonPowerAmount, null);
 
-                doUpdateSkyDragonPower = true;
+                hasUpdatedSkyDragonPower = true;
             }
 
             if (!playerBehaviour.IsHurt)
