@@ -61,7 +61,7 @@ public class GenericPopupManager : Singleton<GenericPopupManager>
     /// </summary>
     public void Show(string key, Action onOk = null, Dictionary<string, string> replace = null, Action onCancel = null, bool showCoin = true)
     {
-        var m = popupMessages.GetMessage(key);
-        Show(new PopupMessage(m.title, m.message, m.okText, m.imageSprite, m.hasCoinIcon && showCoin, m.cancelText), onOk, replace, onCancel);
+        var message = popupMessages.GetMessage(key);
+        Show(new PopupMessage(message.title, message.message, message.okText, message.imageSprite, message.hasCoinIcon && showCoin, message.cancelText), onOk, replace, onCancel);
     }
 }
